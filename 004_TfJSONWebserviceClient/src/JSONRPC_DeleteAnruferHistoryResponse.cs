@@ -1,0 +1,7 @@
+namespace TfJSONWebserviceClient
+{
+    public class JSONRPC_DeleteAnruferHistoryResponse : JsonRpcResponse
+    {
+
+    }
+}

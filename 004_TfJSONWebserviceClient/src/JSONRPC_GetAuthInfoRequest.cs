@@ -1,0 +1,10 @@
+namespace TfJSONWebserviceClient
+{
+    public class JSONRPC_GetAuthInfoRequest : JsonRpcRequest
+    {
+        public JSONRPC_GetAuthInfoRequest()
+        {
+            method = "getAuthInfo";
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace TfJSONWebserviceClient
+{
+    public class JSONRPC_GetKurzwahlenRequest : JsonRpcRequest
+    {
+        public JSONRPC_GetKurzwahlenRequest()
+        {
+            method = "getKurzwahlen";
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace TfJSONWebserviceClient
+{
+    public class JSONRPC_PhonebookRequest : JsonRpcRequest
+    {
+        public JSONRPC_PhonebookRequest()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace TeamSIPDatevAdapter
+{    
+    /// <summary>
+    /// Contact from the addressee list. It adds nothing to TfContact.
+    /// </summary>
+    public class TfAdressat : TfContact
+    {
+    }
+}

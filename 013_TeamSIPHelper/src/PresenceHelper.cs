@@ -1,0 +1,29 @@
+namespace TeamSIPHelper
+{
+    public class PresenceHelper
+    {
+        #region constructors
+        public PresenceHelper()
+        {
+        }
+        #endregion
+
+        #region External Constants
+        /// <summary>
+        /// Numbered from 0 in declaration order, so Unknown is 0 and InternalReset is 8.
+        /// </summary>
+        public enum StateSource
+        {
+            Unknown,
+            Manually,
+            Idle,
+            Screenlock,
+            Outlook,
+            OnPhone,
+            AppStart,
+            AppStop,
+            InternalReset
+        };
+        #endregion
+    }
+}
