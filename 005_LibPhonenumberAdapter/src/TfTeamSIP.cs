@@ -39,7 +39,7 @@ namespace LibPhonenumberAdapter
 
                 if (PhoneNumberUtil.GetInstance().IsValidNumber(phoneNumber))
                 {
-                    string nummerGesamt = Convert.ToString(phoneNumber.NationalNumber);
+                    string nummerGesamt = PhoneNumberUtil.GetInstance().GetNationalSignificantNumber(phoneNumber);
                     // Area code and subscriber number split the national number at the
                     // destination-code length, e.g. 3012345678 with length 2 gives "30" and
                     // "12345678".

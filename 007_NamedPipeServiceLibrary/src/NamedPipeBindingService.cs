@@ -57,7 +57,7 @@ namespace NamedPipeServiceLibrary
         /// One-way, so the service does not wait for the client to handle a pushed message, and
         /// client exceptions do not travel back to the service.
         /// </summary>
-        [OperationContract(IsOneWay = true)]
+        [OperationContract(IsOneWay = true, Name = "CallbackMessage")]
         void Message(CommunicationUnit composite);
     }
 }
