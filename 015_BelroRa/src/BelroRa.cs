@@ -1,4 +1,3 @@
-using System = global::System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Collections.ObjectModel;
@@ -13,6 +12,8 @@ using System.ComponentModel.DataAnnotations;
 
 namespace BelroRa
 {
+    using System = global::System;
+
     /// <summary>Representation of a Secure Messaging pre-key. </summary>
     [System.CodeDom.Compiler.GeneratedCode("NJsonSchema", "10.0.23.0 (Newtonsoft.Json v11.0.0.0)")]
     public class SecureMessagingDevicePreKeyModel
