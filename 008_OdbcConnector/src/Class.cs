@@ -48,9 +48,8 @@ namespace OdbcConnector
             set { Class.culture = value; }
         }
         /// <summary>
-        /// Cache shared by all three read paths: Search and ReverseSearch replace it with their own
-        /// hits, so a later listing call serves those hits instead of the list query while it is
-        /// non-empty.
+        /// Rows of the list query that ReadEntries and ReadEntriesLimited page through; Search and
+        /// ReverseSearch keep their hits apart from it.
         /// </summary>
         private List<OLEPhoneBookEntry> _contacts = new List<OLEPhoneBookEntry>();
 
@@ -154,10 +153,8 @@ namespace OdbcConnector
                     return;
                 }
 
-                // The array is sized to the whole cache, so when maxCount is smaller its tail
-                // stays at default values; e.g. 500 cached with maxCount 200 gives 200 filled
-                // slots, 300 default ones and moreAvailableCount 300.
-                result = new NordaRel.OLEPhoneBookEntry[_contacts.Count];
+                // e.g. 500 cached with maxCount 200 gives 200 entries and moreAvailableCount 300.
+                result = new NordaRel.OLEPhoneBookEntry[Math.Min(maxCount, _contacts.Count)];
                 int i = 0;
                 for(int j=0; j<_contacts.Count; j++)
                 {
@@ -234,14 +231,14 @@ namespace OdbcConnector
                 values.Add("$NUMBER", number);
                 List<string> bound = new List<string>();
                 string mySelect = BindPlaceholders(SelectReversesearch, values, bound);
-                _contacts = new List<OLEPhoneBookEntry>();
+                List<OLEPhoneBookEntry> contacts = new List<OLEPhoneBookEntry>();
                 // The success flag is ignored, so a failed query gives an empty array rather than
                 // null.
-                FetchData(mySelect, bound, ref _contacts);
-                result = new NordaRel.OLEPhoneBookEntry[_contacts.Count];
+                FetchData(mySelect, bound, ref contacts);
+                result = new NordaRel.OLEPhoneBookEntry[contacts.Count];
 
                 int i = 0;
-                foreach (var myContact in _contacts)
+                foreach (var myContact in contacts)
                 {
                     result[i] = myContact;
                     i++;
@@ -279,14 +276,18 @@ namespace OdbcConnector
                     if (key != null && !values.ContainsKey(key))
                         values.Add(key, request[i].value);
                 }
+                // A placeholder the request lacks is bound empty, so "LIKE '$CITY%'" matches any city
+                // instead of the literal text.
+                foreach (string placeholder in new[] { "$LASTNAME", "$FIRSTNAME", "$COMPANY", "$CITY" })
+                    if (!values.ContainsKey(placeholder)) values.Add(placeholder, string.Empty);
                 List<string> bound = new List<string>();
                 string mySelect = BindPlaceholders(SelectSearch, values, bound);
-                _contacts = new List<OLEPhoneBookEntry>();
-                FetchData(mySelect, bound, ref _contacts);
-                result = new NordaRel.OLEPhoneBookEntry[_contacts.Count];
+                List<OLEPhoneBookEntry> contacts = new List<OLEPhoneBookEntry>();
+                FetchData(mySelect, bound, ref contacts);
+                result = new NordaRel.OLEPhoneBookEntry[contacts.Count];
 
                 int j = 0;
-                foreach (var myContact in _contacts)
+                foreach (var myContact in contacts)
                 {
                     result[j] = myContact;
                     j++;
