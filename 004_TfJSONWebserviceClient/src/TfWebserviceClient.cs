@@ -287,6 +287,7 @@ namespace TfJSONWebserviceClient
                 sessionId = _sessionId;
                 url = _url;
                 S1 = _S1;
+                isLoggedIn = true;
 
                 LoginLock(false);
 

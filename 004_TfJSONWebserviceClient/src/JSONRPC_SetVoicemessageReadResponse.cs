@@ -1,0 +1,6 @@
+namespace TfJSONWebserviceClient
+{
+    public class JSONRPC_SetVoicemessageReadResponse : JsonRpcResponse
+    {
+    }
+}
