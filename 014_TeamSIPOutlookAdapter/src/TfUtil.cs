@@ -28,7 +28,10 @@ namespace TeamSIPOutlookAdapter
                     // Determine log path
                     string strLogDir = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
                     if (strLogDir == "") return;
-                    m_LogFilePath = strLogDir + "\\QuaroLin\\TeamSIP 2go\\OutlookAdapter.log";
+                    strLogDir += "\\QuaroLin\\TeamSIP 2go";
+                    // The folder may not exist yet; without it the writer below throws.
+                    Directory.CreateDirectory(strLogDir);
+                    m_LogFilePath = strLogDir + "\\OutlookAdapter.log";
                 }
                 if (!File.Exists(m_LogFilePath))
                 {
