@@ -25,7 +25,7 @@ namespace XMPPService
         /// Maps each connected client's callback channel to the name it gave in Connect. Names are
         /// kept unique by Connect; access is not locked even though calls run concurrently.
         /// </summary>
-        static Dictionary<INamedPipeBindingCallbackService, string> clientCallBackService = new Dictionary<INamedPipeBindingCallbackService, string>();
+        static Dictionary<INamedPipeBindingCallbackService, string> clientCallBackService = new Dictionary<INamedPipeBindingCallbackService, string>(new CallbackSessionComparer());
 
         /// <summary>
         /// Holds the callback of whichever client connected most recently.

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Reflection;
 using System.Threading.Tasks;
-using FenviVexHelper;
-using FenviVexUtilities;
+using TeamSIPHelper;
+using TeamSIPUtilities;
 using log4net;
 
 namespace XMPPService

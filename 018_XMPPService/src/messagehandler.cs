@@ -66,7 +66,7 @@ namespace XMPPService
                 Error = error,
                 Subject = subject,
                 Text = text,
-                Type = (int)MessageStore.MessageType.TextMessage
+                Type = (int)CommonDefines.MessageType.Text
             });
 
             // Storing comes first. If it throws, no sound plays and no delivery receipt is sent.
