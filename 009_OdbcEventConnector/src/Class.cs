@@ -173,6 +173,10 @@ namespace OdbcEventConnector
         {
             log.Debug(statement);
 
+            // An event with no statement configured runs nothing.
+            if (String.IsNullOrEmpty(statement))
+                return;
+
             DateTime currentTime = DateTime.Now;
             String dateTimeFormat = "yyyy-MM-dd HH:mm:ss";
 

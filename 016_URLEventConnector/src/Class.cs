@@ -105,7 +105,7 @@ namespace URLEventConnector
 
             string url = _urlIncoming;
             // An empty URL means no URL is configured for this event, so nothing is opened.
-            if (url == string.Empty)
+            if (string.IsNullOrEmpty(url))
                 return;
 
             PrepareURL(ref url, info);
@@ -122,7 +122,7 @@ namespace URLEventConnector
                 return;
 
             string url = _urlOutgoing;
-            if (url == string.Empty)
+            if (string.IsNullOrEmpty(url))
                 return;
 
             PrepareURL(ref url, info);
@@ -139,7 +139,7 @@ namespace URLEventConnector
                 return;
 
             string url = _urlEstablished;
-            if (url == string.Empty)
+            if (string.IsNullOrEmpty(url))
                 return;
 
             PrepareURL(ref url, info);
@@ -174,7 +174,7 @@ namespace URLEventConnector
                 return;
 
             string url = _urlCleared;
-            if (url == string.Empty)
+            if (string.IsNullOrEmpty(url))
                 return;
             
             PrepareURL(ref url, info);
@@ -191,7 +191,7 @@ namespace URLEventConnector
                 return;
 
             string url = _urlMissed;
-            if (url == string.Empty)
+            if (string.IsNullOrEmpty(url))
                 return;
 
             PrepareURL(ref url, info);
