@@ -248,11 +248,6 @@ namespace EWSConnector
                         cnt++;
                     }
 
-                    // When the cap is hit, the loop leaves before moreAvailableCount is updated
-                    // for this folder. The value then reflects only folders that were finished
-                    // before the cap.
-                    if (cnt >= maxCount) break;
-
                     // Remaining count after this folder. For example, enabled folders of 30 and 10
                     // contacts with maxCount 100 give 40 read and 0 remaining.
                     moreAvailableCount = totalCount - cnt;

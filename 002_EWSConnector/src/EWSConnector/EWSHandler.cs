@@ -338,6 +338,7 @@ namespace EWSConnector
                 catch (Exception ex)
                 {
                     Console.WriteLine("Error: {0}", ex.Message);
+                    moreItems = false;
                 }
             }
 
@@ -374,7 +375,7 @@ namespace EWSConnector
                 {
                     FindFoldersResults results = folder.FindFolders(folderView);
 
-                    foreach (ContactsFolder sibling in results.Folders)
+                    foreach (Folder sibling in results.Folders)
                     {
                         // IdOnly was requested, so each folder is loaded again to read its class
                         // and name.

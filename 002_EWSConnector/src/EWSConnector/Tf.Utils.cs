@@ -5,6 +5,7 @@ using System.Reflection;
 using log4net;
 using Microsoft.Win32;
 using System.Collections.Specialized;
+using TfJSONWebserviceClient;
 
 namespace EWSConnector
 {
