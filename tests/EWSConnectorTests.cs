@@ -15,7 +15,7 @@ namespace Tests
         const string Context = "ewstest";
         static readonly Uri Url = new Uri("https://mail.example.test/EWS/Exchange.asmx");
 
-        // Anna's own "Kunden" (250 contacts) and Bob's contacts (10), shared to Anna through Common
+        // Anna's own "Kunden" (390 contacts) and Bob's contacts (10), shared to Anna through Common
         // Views, are chosen; her Contacts folder holds a notes folder beside them.
         static Mailbox FillMailbox()
         {
@@ -26,7 +26,7 @@ namespace Tests
             MailboxFolder kunden = anna.Contacts.AddFolder("Kunden");
             anna.Contacts.AddFolder("Notizen", "IPF.Note");
             anna.Contacts.Items.Add(new Contact { Surname = "Nicht gewählt" });
-            for (int i = 0; i < 250; i++)
+            for (int i = 0; i < 390; i++)
                 kunden.Items.Add(new Contact { Surname = "Kunde" + i });
             for (int i = 0; i < 10; i++)
                 bob.Contacts.Items.Add(new Contact { Surname = "Bobs" + i });
@@ -52,13 +52,13 @@ namespace Tests
                 connector.ReadEntries(Context, ref entries);
                 sizes[i] = entries.Length;
             }
-            Assert.Equal(new[] { 200, 60, 0 }, sizes);
+            Assert.Equal(new[] { 200, 200, 0 }, sizes);
 
             OLEPhoneBookEntry[] limited = null;
             int more;
             connector.ReadEntriesLimited(Context, 100, out more, ref limited);
             Assert.Equal(100, limited.Length);
-            Assert.Equal(160, more);
+            Assert.Equal(300, more);
         }
 
         [Fact]

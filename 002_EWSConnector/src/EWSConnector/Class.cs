@@ -319,11 +319,6 @@ namespace EWSConnector
 
                     for (int j = currentItemIndex; j < currentFolderContacts.Count; j++)
                     {
-                        // Recorded before the size check. When the chunk is full, this index
-                        // points at the contact that was not yet added, and the next call starts
-                        // with it.
-                        currentItemIndex = j;
-
                         // At most MAX_CHUNK_SIZE contacts per call. For example, 450 contacts in
                         // one enabled folder come back as 200, 200 and then 50 over three calls.
                         if (cnt >= MAX_CHUNK_SIZE) break;
@@ -335,6 +330,11 @@ namespace EWSConnector
                         contacts.Add(curContact);
 
                         cnt++;
+
+                        // Recorded after each added contact. When the chunk is full, this index
+                        // points at the contact that was not yet added, and the next call starts
+                        // with it.
+                        currentItemIndex = j + 1;
                     }
 
                     // Leaving here skips the reset below, so currentItemIndex keeps the position
@@ -344,7 +344,7 @@ namespace EWSConnector
                     // Once the last item of the last folder has been passed, the folder index is
                     // moved past the end. Later calls then skip the loop and return an empty
                     // array, which tells the caller there is nothing more.
-                    if (currentItemIndex == (currentFolderContacts.Count - 1) && currentFolderIndex == (folders.Count - 1))
+                    if (currentItemIndex == currentFolderContacts.Count && currentFolderIndex == (folders.Count - 1))
                     {
                         currentFolderIndex = folders.Count;
                     }
