@@ -15,6 +15,7 @@ namespace CSOutlookConnector
     using System.Linq;
     using System.Text;
     using CSOutlookConnector.Properties;
+    using PhoneNumberType = EWSConnector.PhoneNumberType;
 
     /// <summary>
     /// Phone book connector that reads, searches and reverse-looks-up Outlook contacts for the
@@ -215,7 +216,7 @@ namespace CSOutlookConnector
 
                 result = entries.ToArray();
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 log.Debug(string.Empty, ex);
                 // Any failure gives a null result instead of an exception; moreAvailableCount
@@ -269,18 +270,18 @@ namespace CSOutlookConnector
                     MAPIFolder actualFolder = folderList[iFolder];
                     if (actualFolder != null)
                     {
-                        // On resume this begins at the saved item index, which is the item that
-                        // hit the limit. That item was not added when the break happened, so
-                        // nothing is skipped and nothing is repeated.
+                        // The saved item index is the next item to read, so a chunk that fills
+                        // on a folder's last item resumes after it: nothing is skipped and
+                        // nothing is repeated.
                         for (int iItem = this.CurrentItemIndex; iItem <= actualFolder.Items.Count; iItem++)
                         {
-                            this.CurrentItemIndex = iItem;
                             if (count >= MAX_CHUNK_SIZE)
                             {
                                 break;
                             }
                             else
                             {
+                                this.CurrentItemIndex = iItem + 1;
                                 var item = actualFolder.Items[iItem] as ContactItem;
                                 if (item != null)
                                 {
@@ -302,7 +303,7 @@ namespace CSOutlookConnector
                     {
                         // Marks the end of the last folder so that the next call skips the folder
                         // loop entirely and returns an empty chunk.
-                        if (this.CurrentItemIndex == actualFolder.Items.Count && this.CurrentFolderIndex == folderList.Count - 1)
+                        if (this.CurrentItemIndex > actualFolder.Items.Count && this.CurrentFolderIndex == folderList.Count - 1)
                         {
                             this.CurrentFolderIndex = folderList.Count;
                         }
@@ -315,7 +316,7 @@ namespace CSOutlookConnector
 
                 result = entries.ToArray();
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 log.Debug(string.Empty, ex);
                 result = null;

@@ -1,0 +1,104 @@
+// Stands in for Outlook and its interop assembly (Microsoft.Office.Interop.Outlook): Outlook is a
+// host program that isn't here. Application is created by the caller's own "new" (the CoClass is a
+// plain class); every Application of a process shares one session held in memory, filled from the
+// file named by OUTLOOK_STANDIN_DATA (see README) or by code through Folders.Add and Items.Add.
+using System;
+using System.IO;
+using System.Runtime.InteropServices;
+
+namespace Microsoft.Office.Interop.Outlook
+{
+    [ComImport, Guid("2DA28862-6028-43B5-B3AC-AC5E009D19CA"), CoClass(typeof(ApplicationClass))]
+    public interface Application
+    {
+        NameSpace Session { get; }
+        NameSpace GetNamespace(string Type);
+        void Quit();
+    }
+
+    public class ApplicationClass : Application
+    {
+        // Outlook runs once per user, so every Application sees the same session.
+        private static NameSpace session;
+
+        public NameSpace Session
+        {
+            get { return session ?? (session = new NameSpace(Environment.GetEnvironmentVariable("OUTLOOK_STANDIN_DATA"))); }
+        }
+
+        public NameSpace GetNamespace(string Type)
+        {
+            return Session;
+        }
+
+        /// <summary>
+        /// Drops the session; the next Application starts again from the file.
+        /// </summary>
+        public void Quit()
+        {
+            session = null;
+        }
+    }
+
+    public enum OlDefaultFolders
+    {
+        olFolderContacts = 10,
+    }
+
+    public enum OlItemType
+    {
+        olContactItem = 2,
+    }
+
+    public class NameSpace
+    {
+        internal int folderCount;
+
+        public Folders Folders { get; }
+
+        /// <summary>
+        /// One store "Outlook". The data file holds "folder Name" lines, each starting a contact
+        /// folder of the store, and contact lines "LastName=Meier; CompanyName=Meier GmbH; ...".
+        /// </summary>
+        internal NameSpace(string dataFile)
+        {
+            Folders = new Folders(this, null);
+            MAPIFolder store = Folders.Add("Outlook"), folder = null;
+            if (string.IsNullOrEmpty(dataFile))
+            {
+                return;
+            }
+            foreach (string line in File.ReadAllLines(dataFile))
+            {
+                if (line.StartsWith("folder "))
+                {
+                    folder = store.Folders.Add(line.Substring(7).Trim());
+                }
+                else if (line.Trim().Length > 0 && !line.StartsWith("#"))
+                {
+                    var contact = (ContactItem)folder.Items.Add(OlItemType.olContactItem);
+                    foreach (string field in line.Split(';'))
+                    {
+                        string[] pair = field.Split(new[] { '=' }, 2);
+                        typeof(ContactItem).GetProperty(pair[0].Trim()).SetValue(contact, pair[1].Trim());
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// The first contact folder of the first store.
+        /// </summary>
+        public MAPIFolder GetDefaultFolder(OlDefaultFolders FolderType)
+        {
+            foreach (MAPIFolder folder in Folders[1].Folders)
+            {
+                if (folder.DefaultItemType == OlItemType.olContactItem)
+                {
+                    return folder;
+                }
+            }
+            return null;
+        }
+    }
+}
