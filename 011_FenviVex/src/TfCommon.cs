@@ -231,17 +231,9 @@ namespace FenviVex {
                 foreach (TfContact contact in mailContacts)
                 {
                     Dictionary<string, string> ContactNumbers = this.GetTelephoneNumbers4EmailContact(contact.name, contact.email);
-                    // Entries are keyed by display name, so the numbers of two contacts with the
-                    // same name are listed together under it.
-                    if (tempEmailContactNumbers.ContainsKey(contact.name))
-                    {
-                        foreach (KeyValuePair<string, string> number in ContactNumbers)
-                        {
-                            tempEmailContactNumbers[contact.name][number.Key] = number.Value;
-                        }
-                        continue;
-                    }
                     tempEmailContactIndex.Add(contact.name);
+                    // Entries are keyed by display name, so two distinct contacts with the same
+                    // name make Add throw.
                     tempEmailContactNumbers.Add(contact.name, ContactNumbers);
                 }
             }

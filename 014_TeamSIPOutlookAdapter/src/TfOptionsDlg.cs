@@ -135,9 +135,10 @@ namespace TeamSIPOutlookAdapter
             }
         }
 
-        private CheckBox NewCheckBox(string text, int y)
+        private CheckBox NewCheckBox(string name, string text, int y)
         {
             CheckBox check = new CheckBox();
+            check.Name = name;
             check.AutoSize = true;
             check.Location = new Point(12, y);
             check.Text = text;
@@ -160,28 +161,32 @@ namespace TeamSIPOutlookAdapter
             this.SuspendLayout();
             this.calendarLabel = NewLabel("Kalender, deren Termine die Präsenz setzen:", 12);
             this.calendarList = new CheckedListBox();
+            this.calendarList.Name = "calendarList";
             this.calendarList.CheckOnClick = true;
             this.calendarList.Location = new Point(12, 32);
             this.calendarList.Size = new Size(376, 109);
             this.Controls.Add(this.calendarList);
             this.imTextLabel = NewLabel("Präsenztext während eines Termins:", 152);
             this.textIMText = new TextBox();
+            this.textIMText.Name = "textIMText";
             this.textIMText.Location = new Point(12, 172);
             this.textIMText.Size = new Size(376, 20);
             this.Controls.Add(this.textIMText);
-            this.checkShowEndTime = NewCheckBox("Ende des Termins anzeigen", 200);
-            this.checkShowDetails = NewCheckBox("Betreff und Ort anzeigen", 224);
-            this.checkShowDateTime = NewCheckBox("Beginn und Ende anzeigen", 248);
-            this.checkShowFree = NewCheckBox("Auch Termine mit Status \"Frei\"", 272);
+            this.checkShowEndTime = NewCheckBox("checkShowEndTime", "Ende des Termins anzeigen", 200);
+            this.checkShowDetails = NewCheckBox("checkShowDetails", "Betreff und Ort anzeigen", 224);
+            this.checkShowDateTime = NewCheckBox("checkShowDateTime", "Beginn und Ende anzeigen", 248);
+            this.checkShowFree = NewCheckBox("checkShowFree", "Auch Termine mit Status \"Frei\"", 272);
             this.imStatusLabel = NewLabel("Präsenzstatus während eines Termins:", 302);
             this.cbIMStatus = new ComboBox();
+            this.cbIMStatus.Name = "cbIMStatus";
             this.cbIMStatus.DropDownStyle = ComboBoxStyle.DropDownList;
             this.cbIMStatus.Items.AddRange(new object[] { "Abwesend", "Nicht stören" });
             this.cbIMStatus.Location = new Point(250, 298);
             this.cbIMStatus.Size = new Size(138, 21);
             this.Controls.Add(this.cbIMStatus);
-            this.checkShowPrivate = NewCheckBox("Private Termine anzeigen, mit dem Text:", 330);
+            this.checkShowPrivate = NewCheckBox("checkShowPrivate", "Private Termine anzeigen, mit dem Text:", 330);
             this.textPrivateText = new TextBox();
+            this.textPrivateText.Name = "textPrivateText";
             this.textPrivateText.Location = new Point(12, 354);
             this.textPrivateText.Size = new Size(376, 20);
             this.Controls.Add(this.textPrivateText);
@@ -189,6 +194,7 @@ namespace TeamSIPOutlookAdapter
             // buttonOk
             // 
             this.buttonOk = new Button();
+            this.buttonOk.Name = "buttonOk";
             this.buttonOk.Location = new Point(107, 392);
             this.buttonOk.Size = new Size(75, 23);
             this.buttonOk.Text = "OK";
@@ -198,6 +204,7 @@ namespace TeamSIPOutlookAdapter
             // buttonCancel
             // 
             this.buttonCancel = new Button();
+            this.buttonCancel.Name = "buttonCancel";
             this.buttonCancel.Location = new Point(223, 392);
             this.buttonCancel.Size = new Size(75, 23);
             this.buttonCancel.Text = "Abbrechen";

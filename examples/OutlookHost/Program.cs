@@ -1,0 +1,134 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using Microsoft.Office.Core;
+using Microsoft.Office.Interop.Outlook;
+using Microsoft.Win32;
+using Application = Microsoft.Office.Interop.Outlook.Application;
+
+namespace OutlookHost
+{
+    /// <summary>
+    /// Does Outlook's part for the add-in (011): an Outlook stand-in with contacts and a mail, loads
+    /// the add-in, selects the mail and opens the ribbon's dial menu, dials, opens the options
+    /// dialog and shuts the add-in down.
+    ///   OutlookHost [version=16.0.0.0] [options=close]
+    /// options=close shows the dialog for a second, chooses "Kunden" and 6 speed dials, presses OK.
+    /// </summary>
+    static class Program
+    {
+        static object ribbon;
+        static XElement ui;
+
+        class RibbonControl : IRibbonControl
+        {
+            public string Id { get; set; }
+            public object Context { get; set; }
+            public string Tag { get; set; }
+        }
+
+        class RibbonUI : IRibbonUI
+        {
+            public void Invalidate() => Console.WriteLine("  (ribbon invalidated)");
+            public void InvalidateControl(string ControlID) => Console.WriteLine("  (ribbon control " + ControlID + " invalidated)");
+        }
+
+        static string Option(string[] args, string name, string otherwise) =>
+            args.Where(a => a.StartsWith(name + "=")).Select(a => a.Substring(name.Length + 1)).DefaultIfEmpty(otherwise).First();
+
+        /// <summary>
+        /// Calls the callback the XML names in the control's attribute, as Outlook does.
+        /// </summary>
+        static object Call(XElement control, string attribute, params object[] more)
+        {
+            string callback = (string)control.Attribute(attribute);
+            var args = new object[] { new RibbonControl { Id = (string)control.Attribute("id"), Tag = (string)control.Attribute("tag") } }.Concat(more).ToArray();
+            return ribbon.GetType().GetMethod(callback).Invoke(ribbon, args);
+        }
+
+        static XElement Control(XElement root, string id) => root.Descendants().First(e => (string)e.Attribute("id") == id);
+
+        [STAThread]
+        static int Main(string[] args)
+        {
+            var outlook = new Application();
+            ((ApplicationClass)outlook).Version = Option(args, "version", "16.0.0.0");
+            MAPIFolder store = outlook.Session.Folders[1];
+            MAPIFolder kontakte = store.Folders.Add("Kontakte"), kunden = store.Folders.Add("Kunden");
+            MAPIFolder inbox = store.Folders.Add("Posteingang", OlDefaultFolders.olFolderInbox);
+            var anna = (ContactItem)kontakte.Items.Add();
+            (anna.FirstName, anna.LastName, anna.Email1Address, anna.BusinessTelephoneNumber, anna.MobileTelephoneNumber) = ("Anna", "Meier", "anna@meier.de", "030 1234567", "0171 5550001");
+            var bernd = (ContactItem)kontakte.Items.Add();
+            (bernd.FirstName, bernd.LastName, bernd.Email1Address, bernd.BusinessTelephoneNumber, bernd.PrimaryTelephoneNumber) = ("Bernd", "Schulz", "bernd@bauhaus.de", "089 7654321", "089 7654321");
+            var carla = (ContactItem)kunden.Items.Add();
+            (carla.FirstName, carla.LastName, carla.Email1Address, carla.HomeTelephoneNumber) = ("Carla", "Lang", "carla@lang.de", "040 111222");
+            var mail = (MailItem)inbox.Items.Add();
+            (mail.Subject, mail.SenderName, mail.SenderEmailAddress) = ("Angebot", "Anna Meier", "anna@meier.de");
+            mail.Recipients.Add("bernd@bauhaus.de").Address = "bernd@bauhaus.de";
+            mail.Recipients.Add("Carla Lang").Address = "carla@lang.de";
+
+            // Outlook loads the add-in: hands it the Application, asks for the ribbon, raises Startup.
+            var addIn = new FenviVex.TfAddIn();
+            IRibbonExtensibility extensibility = addIn.Load(outlook);
+            Console.WriteLine("Outlook " + outlook.Version + ": add-in loaded, " + (extensibility != null ? "ribbon" : "command bar (Outlook 2007)"));
+            if (extensibility == null)
+            {
+                return 0;
+            }
+            ribbon = extensibility;
+            ui = XElement.Parse(extensibility.GetCustomUI("Microsoft.Outlook.Explorer"));
+            ribbon.GetType().GetMethod((string)ui.Attribute("onLoad")).Invoke(ribbon, new object[] { new RibbonUI() });
+            Console.WriteLine("status: " + Call(Control(ui, "labelStatus"), "getLabel"));
+
+            Console.WriteLine("select the mail \"" + mail.Subject + "\" from " + mail.SenderName + ", open the dial menu:");
+            outlook.ActiveExplorer().AddToSelection(mail);
+            XElement menu = XElement.Parse((string)Call(Control(ui, "menuDial"), "getContent"));
+            foreach (XElement entry in menu.Elements())
+            {
+                Console.WriteLine(entry.Name.LocalName == "menuSeparator" ? "  " + entry.Attribute("title").Value : "    " + entry.Attribute("label").Value + "  -> dials " + entry.Attribute("tag").Value);
+            }
+            XElement first = menu.Elements().First(e => e.Name.LocalName == "button");
+            Console.WriteLine("click \"" + first.Attribute("label").Value + "\": the phone's automation object is looked up (Marshal.GetActiveObject)");
+            Call(first, "onAction");
+
+            Console.WriteLine("presence \"Abwesend\": pressed afterwards = " + PressPresence("presenceAway"));
+
+            Console.WriteLine("open the options dialog:");
+            var timer = new Timer { Interval = 1000, Enabled = Option(args, "options", "") == "close" };
+            timer.Tick += (s, e) =>
+            {
+                timer.Stop();
+                foreach (Form form in System.Windows.Forms.Application.OpenForms.Cast<Form>().ToList())
+                {
+                    var folders = form.Controls.OfType<CheckedListBox>().First();
+                    Console.WriteLine("  \"" + form.Text + "\": folders " + string.Join(", ", folders.Items.Cast<object>()));
+                    folders.SetItemChecked(folders.Items.Cast<object>().ToList().FindIndex(f => f.ToString().StartsWith("Kunden")), true);
+                    form.Controls.OfType<GroupBox>().SelectMany(g => g.Controls.OfType<ComboBox>()).First().SelectedItem = "6";
+                    form.Controls.OfType<Button>().First(b => b.Text == "OK").PerformClick();
+                }
+            };
+            Call(Control(ui, "buttonOptions"), "onAction");
+            RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\Quarolin\Outlook-Addin");
+            Console.WriteLine("  saved: contactFolders=" + key?.GetValue("contactFolders") + " speeddialCount=" + key?.GetValue("speeddialCount") + " (Kunden is " + kunden.EntryID + ")");
+
+            Console.WriteLine("the mail's dial menu now searches the chosen folder:");
+            menu = XElement.Parse((string)Call(Control(ui, "menuDial"), "getContent"));
+            foreach (XElement entry in menu.Elements().Where(e => e.Name.LocalName == "button"))
+            {
+                Console.WriteLine("    " + entry.Attribute("label").Value);
+            }
+
+            addIn.Unload();
+            Console.WriteLine("add-in shut down");
+            return 0;
+        }
+
+        static object PressPresence(string id)
+        {
+            Call(Control(ui, id), "onAction", true);
+            return Call(Control(ui, id), "getPressed");
+        }
+    }
+}
