@@ -216,7 +216,8 @@ namespace FenviVex {
                     {
                         // Skips recipients that match an existing entry by name or address, so the
                         // sender is not listed twice when also a recipient.
-                        if ((contact.name == recipient.Name) || (contact.email == recipient.Name) || (contact.name == recipientEmailAddress) || (contact.email == recipientEmailAddress))
+                        // An empty address (always so before Outlook 2010) matches nothing.
+                        if ((contact.name == recipient.Name) || (contact.email == recipient.Name) || (recipientEmailAddress != string.Empty && ((contact.name == recipientEmailAddress) || (contact.email == recipientEmailAddress))))
                         {
                             found = true;
                             break;

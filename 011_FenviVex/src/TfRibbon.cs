@@ -59,8 +59,8 @@ namespace FenviVex
 		public void SetCurrentLineStatus(int line, string callerId, TS2G.LineStatus status)
 		{
 			m_CurrentLine = line;
-			string direction = Globals.TfAddIn.AutomationClient.GetCallDirection(line) == TS2G.CallDirection.tcIn ? "eingehend" : "ausgehend";
-			m_LineText = "Leitung " + line + " (" + direction + "): " + GetLineStatusText(status) + " " + callerId;
+			TS2G.CallDirection direction = Globals.TfAddIn.AutomationClient.GetCallDirection(line);
+			m_LineText = "Leitung " + line + (direction == TS2G.CallDirection.tcIn ? " (eingehend)" : direction == TS2G.CallDirection.tcOut ? " (ausgehend)" : "") + ": " + GetLineStatusText(status) + " " + callerId;
 			Invalidate("labelLine");
 		}
 

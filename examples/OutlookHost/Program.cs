@@ -69,12 +69,33 @@ namespace OutlookHost
             mail.Recipients.Add("bernd@bauhaus.de").Address = "bernd@bauhaus.de";
             mail.Recipients.Add("Carla Lang").Address = "carla@lang.de";
 
+            // Message boxes (the command bar's pictures, see README) are counted and closed.
+            int messages = 0;
+            var closer = new Timer { Interval = 200, Enabled = true };
+            closer.Tick += (s, e) =>
+            {
+                foreach (Form box in System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name.Contains("MessageBox")).ToList())
+                {
+                    messages++;
+                    box.Close();
+                }
+            };
+
             // Outlook loads the add-in: hands it the Application, asks for the ribbon, raises Startup.
             var addIn = new FenviVex.TfAddIn();
             IRibbonExtensibility extensibility = addIn.Load(outlook);
-            Console.WriteLine("Outlook " + outlook.Version + ": add-in loaded, " + (extensibility != null ? "ribbon" : "command bar (Outlook 2007)"));
+            Console.WriteLine("Outlook " + outlook.Version + ": add-in loaded, " + (extensibility != null ? "ribbon" : "command bar (Outlook 2007), " + messages + " message boxes"));
             if (extensibility == null)
             {
+                Console.WriteLine("select the mail \"" + mail.Subject + "\" from " + mail.SenderName + ":");
+                outlook.ActiveExplorer().AddToSelection(mail);
+                foreach (CommandBar bar in outlook.ActiveExplorer().CommandBars)
+                {
+                    Console.WriteLine("  " + bar.Name + ":");
+                    PrintControls(bar.Controls, "    ");
+                }
+                addIn.Unload();
+                Console.WriteLine("add-in shut down");
                 return 0;
             }
             ribbon = extensibility;
@@ -123,6 +144,15 @@ namespace OutlookHost
             addIn.Unload();
             Console.WriteLine("add-in shut down");
             return 0;
+        }
+
+        static void PrintControls(CommandBarControls controls, string indent)
+        {
+            foreach (CommandBarControl control in controls)
+            {
+                Console.WriteLine(indent + control.Caption + (control.Tag != null ? " [" + control.Tag + "]" : "") + (control.Enabled ? "" : " (disabled)"));
+                if (control is CommandBarPopup popup) PrintControls(popup.Controls, indent + "  ");
+            }
         }
 
         static object PressPresence(string id)
