@@ -539,6 +539,7 @@ namespace TfJSONWebserviceClient
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
 
                 byte[] rspBuf = ReadBytes(response.GetResponseStream());
+                response.Close();
 
                 //
                 // decrypt
