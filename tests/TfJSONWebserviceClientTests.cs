@@ -1,5 +1,3 @@
-extern alias ws;
-
 using System;
 using System.IO;
 using System.Linq;
@@ -209,10 +207,10 @@ namespace Tests
         public void EncryptionRoundTrips()
         {
             byte[] key = Enumerable.Range(1, 32).Select(i => (byte)i).ToArray();
-            byte[] cipher = ws::TfJSONWebserviceClient.AES.Encrypt(key, "{\"text\":\"Grüße\"}");
-            Assert.Equal("{\"text\":\"Grüße\"}", ws::TfJSONWebserviceClient.AES.Decrypt(key, cipher));
+            byte[] cipher = TfJSONWebserviceClient.AES.Encrypt(key, "{\"text\":\"Grüße\"}");
+            Assert.Equal("{\"text\":\"Grüße\"}", TfJSONWebserviceClient.AES.Decrypt(key, cipher));
             key[0] ^= 1;
-            Assert.ThrowsAny<Exception>(() => Assert.Equal("{\"text\":\"Grüße\"}", ws::TfJSONWebserviceClient.AES.Decrypt(key, cipher)));
+            Assert.ThrowsAny<Exception>(() => Assert.Equal("{\"text\":\"Grüße\"}", TfJSONWebserviceClient.AES.Decrypt(key, cipher)));
         }
     }
 }
