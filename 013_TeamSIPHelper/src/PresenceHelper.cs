@@ -22,7 +22,15 @@ namespace TeamSIPHelper
             OnPhone,
             AppStart,
             AppStop,
-            InternalReset
+            InternalReset,
+            TSIPMenu = Manually,
+            Screenlock_Handler = Screenlock
+        };
+
+        public enum ReturnCode
+        {
+            OK,
+            NotConnected
         };
         #endregion
     }

@@ -8,7 +8,7 @@ namespace TeamSIPHelper
         /// <summary>
         /// Direction of STANZA [In, Out]
         /// </summary>
-        public enum Direction { In, Out };
+        public enum Direction { In, Out, Incoming = In, Outgoing = Out, INCOMING = In };
 
         /// <summary>
         /// Members take values from 0 in declaration order; inserting one in the middle shifts the
@@ -51,7 +51,17 @@ namespace TeamSIPHelper
             /// <summary>
             /// This is or contains a subscription request
             /// </summary>
-            SubscriptionRequest
+            SubscriptionRequest,
+            FILETRANSFER_ACCEPTED = FileTransferRequestAccepted
+        }
+
+        /// <summary>
+        /// Own availability as the PEP state numbers (PresenceDefines); XA (extended away) is away.
+        /// </summary>
+        public static class Availabilities
+        {
+            public const int AVAILABLE = PresenceDefines.PEP_STATE_AVAILABLE;
+            public const int XA = PresenceDefines.PEP_STATE_AWAY;
         }
 
         /// <summary>

@@ -18,11 +18,9 @@ using System.IO;
 using XMPPMessenger.Tools;
 using XMPPMessenger.IPC;
 using XMPPMessenger.Model;
-using XMPPMessenger.Model.View;
 using TeamSIPUtilities;
 using System.Windows.Controls;
 using PluginBase;
-using XMPPMessenger.Model.Agnet;
 
 namespace XMPPMessenger
 {

@@ -1,5 +1,5 @@
 using System;
-using XMPPMessenger.Model.Settings;
+using static XMPPMessenger.Model.Settings;
 
 namespace XMPPMessenger.Attributes
 {

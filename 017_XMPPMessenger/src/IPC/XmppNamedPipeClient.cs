@@ -111,9 +111,9 @@ namespace XMPPMessenger.IPC
                     }
                     else
                     {
-                        // The early return still reaches the Release call below, since return
-                        // stays inside the try and is not an exit past it.
+                        // This return skips the Release at the end of the method, so release here.
                         log.Fatal("Error connecting to XMPPService (missing port number)");
+                        namedPipeProxyMutex.Release();
                         return;
                     }
                 }

@@ -12,9 +12,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using TeamSIPHelper;
-using XMPPMessenger.Configuration;
 using XMPPMessenger.Model.DTO;
-using XMPPMessenger.Service;
 using XMPPMessenger.Tools;
 
 namespace XMPPMessenger.Model

@@ -1,5 +1,5 @@
 using System.Threading.Tasks;
-using FenviVexHelper;
+using TeamSIPHelper;
 
 namespace XMPPMessenger.Model
 {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using FenviVexHelper;
+using TeamSIPHelper;
 
 namespace XMPPMessenger.Model
 {

@@ -23,7 +23,9 @@ namespace XMPPMessenger.Model
             /// <summary>
             /// A presence notification with this state leaves an existing PresenceInfo untouched.
             /// </summary>
-            NoJid
+            NoJid,
+            Offline,
+            Telephone
         }
 
         /// <summary>

@@ -19,7 +19,7 @@ namespace XMPPMessenger.Model
         // Sends every cached phonestate to the event handler
         public async System.Threading.Tasks.Task RegisterForPhoneStateEvents(AppEvents.PhoneStateNotificationEventHandler registeredEvt)
         {
-            List<KeyValuePair<string, int>> cachedPhoneStates = await applicationBase.XMPP.GetPhoneStateInfoCacheAsync();
+            Dictionary<string, int> cachedPhoneStates = await applicationBase.XMPP.GetPhoneStateInfoCacheAsync();
             foreach (KeyValuePair<string, int> phonestate in cachedPhoneStates)
             {
                 AppEvents.PhoneStateNotificationEventArgs e = new AppEvents.PhoneStateNotificationEventArgs(phonestate.Key, phonestate.Value);
@@ -37,7 +37,7 @@ namespace XMPPMessenger.Model
             {
                 return;
             }
-            List<KeyValuePair<string, int>> cachedPhoneStates = await applicationBase.XMPP.GetPhoneStateInfoCacheAsync();
+            Dictionary<string, int> cachedPhoneStates = await applicationBase.XMPP.GetPhoneStateInfoCacheAsync();
             foreach (KeyValuePair<string, int> phonestate in cachedPhoneStates)
             {
                 // Exact, case-sensitive match; only the first entry is reported, and an unknown

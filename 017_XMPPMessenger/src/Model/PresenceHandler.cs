@@ -8,8 +8,8 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using FenviVexHelper;
-using XMPPMessenger.AppEvents;
+using TeamSIPHelper;
+using XMPPMessenger.Model.AppEvents;
 using XMPPMessenger.Tools;
 
 namespace XMPPMessenger.Model
@@ -54,7 +54,19 @@ namespace XMPPMessenger.Model
             applicationBase.EVENTS.RaiseXmppPresenceNotification(new XmppPresenceNotificationEventArgs(jid, message, state, onPhone));
         }
 
-        public async Task SetPEPStatusAsync(int state, string message, FenviVexHelper.PresenceHelper.StateSource source, long validUntilTimestamp = 0)
+        /// <summary>
+        /// Local values of the chat states (TranslateChatState2LocalPresence).
+        /// </summary>
+        public enum PresenceReasonCode
+        {
+            Active = 5,
+            Composing = 6,
+            Paused = 7,
+            Inactive = 8,
+            Gone = 9
+        }
+
+        public async Task<PresenceHelper.ReturnCode> SetPEPStatusAsync(int state, string message, TeamSIPHelper.PresenceHelper.StateSource source, long validUntilTimestamp = 0)
         {
             log.Debug("SetPEPStatusAsync   source: " + source.ToString() + "   state: " + Convert.ToString(state) + "   message: " + (message));
             // When there is no connection, the status is dropped without a retry and the caller
@@ -65,7 +77,9 @@ namespace XMPPMessenger.Model
             }
             catch (XMPPMessenger.Tools.NotConnectedException)
             {
+                return PresenceHelper.ReturnCode.NotConnected;
             }
+            return PresenceHelper.ReturnCode.OK;
         }
 
         public async Task<PresenceInfo> GetPresenceInfoAsync(string jid)

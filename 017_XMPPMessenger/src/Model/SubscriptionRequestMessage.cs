@@ -1,15 +1,11 @@
 using System;
 using log4net;
 
-using XMPPMessenger.Enums;
 using TeamSIPHelper;
 using XMPPMessenger.Model.DTO;
 
 
-using TeamSIPHelper.JSON.BOSH.PEP;
 using XMPPMessenger.Tools;
-using static XMPPMessenger.Tools.XMPPJson;
-using TeamSIPHelper.JSON.BOSH;
 
 namespace XMPPMessenger.Model
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using TeamSIPHelper;
-using BelroRa.Model.Timeline;
 using XMPPMessenger.Tools;
 
 namespace XMPPMessenger.Model

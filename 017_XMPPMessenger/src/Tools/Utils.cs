@@ -340,7 +340,7 @@ namespace XMPPMessenger.Tools
 
 				// Only plain chunks with text are tokenized and typed chunks pass through, so
 				// successive calls with different patterns work on the plain text still left.
-				if (chunk.Type == TextChunk.ChunkType.None &&
+				if (chunk.Type == TextChunk.ChunkType.Text &&
 					!string.IsNullOrEmpty(chunk.Text))
 				{
 					var chunkList = RegularExpression.TokenizeTextChunks(chunk.Text, pattern, patternType);

@@ -10,7 +10,6 @@ using XMPPMessenger.Converter;
 using XMPPMessenger.Model;
 using XMPPMessenger.Tools;
 using XMPPMessenger.Model.AppEvents;
-using XMPPMessenger.Skins;
 using System.Windows.Threading;
 using System.Threading.Tasks;
 

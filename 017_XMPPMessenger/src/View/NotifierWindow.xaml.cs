@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using WPFTaskbarNotifier;
 using XMPPMessenger.Model;
-using XMPPMessenger.Resources;
 using XMPPMessenger.Tools;
 
 namespace XMPPMessenger.View

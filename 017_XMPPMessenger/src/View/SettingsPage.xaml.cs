@@ -5,13 +5,11 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
-using XMPPMessenger.Config;
 using XMPPMessenger.Model;
 using XMPPMessenger.Model.Events;
 using XMPPMessenger.Properties;
 using XMPPMessenger.Tools;
 using XMPPMessenger.UserControls;
-using XMPPMessenger.View.Windows;
 using XMPPMessenger.ViewModel;
 
 namespace XMPPMessenger.View

@@ -4,15 +4,11 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
-using XMPPMessenger.Config;
 using XMPPMessenger.Model;
 using XMPPMessenger.Model.AppEvents;
-using XMPPMessenger.Model.Common;
 using XMPPMessenger.Model.Events;
-using XMPPMessenger.Resources;
 using XMPPMessenger.Tools;
 using XMPPMessenger.UserControls;
-using XMPPMessenger.View.Windows;
 using XMPPMessenger.ViewModel;
 
 namespace XMPPMessenger.View

@@ -9,7 +9,6 @@ using System.Windows.Input;
 using XMPPMessenger.Model;
 using XMPPMessenger.ViewModel;
 using log4net;
-using static XMPPMessenger.Model.XMPPClientResult.EventArgs.SubscriptionListeningEventArgs;
 using System.Windows.Threading;
 using System.Diagnostics.CodeAnalysis;
 using XMPPMessenger.Model.Events;

@@ -12,8 +12,6 @@ using TeamSIPHelper;
 using XMPPMessenger.Model;
 using XMPPMessenger.Model.AppEvents;
 using XMPPMessenger.Model.Events;
-using XMPPMessenger.Model.Events.KontaktAdded;
-using XMPPMessenger.Model.Events.KontaktRemoved;
 using XMPPMessenger.Tools;
 using XMPPMessenger.UserControls;
 using XMPPMessenger.View;

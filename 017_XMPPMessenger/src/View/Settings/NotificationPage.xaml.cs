@@ -1,4 +1,3 @@
-using CSharpControls.Wpf.Validation;
 using Microsoft.Win32;
 using TeamSIPHelper;
 using TeamSIPUtilities;

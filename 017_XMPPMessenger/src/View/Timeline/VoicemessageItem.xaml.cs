@@ -6,7 +6,6 @@ using System.Resources;
 using System.Windows;
 using System.Windows.Controls;
 using XMPPMessenger.Model;
-using XMPPMessenger.Model.Storage.Database;
 using XMPPMessenger.UserControls;
 
 namespace XMPPMessenger.View.Timeline
