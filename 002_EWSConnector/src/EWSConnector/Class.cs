@@ -248,11 +248,6 @@ namespace EWSConnector
                         cnt++;
                     }
 
-                    // When the cap is hit, the loop leaves before moreAvailableCount is updated
-                    // for this folder. The value then reflects only folders that were finished
-                    // before the cap.
-                    if (cnt >= maxCount) break;
-
                     // Remaining count after this folder. For example, enabled folders of 30 and 10
                     // contacts with maxCount 100 give 40 read and 0 remaining.
                     moreAvailableCount = totalCount - cnt;
@@ -324,11 +319,6 @@ namespace EWSConnector
 
                     for (int j = currentItemIndex; j < currentFolderContacts.Count; j++)
                     {
-                        // Recorded before the size check. When the chunk is full, this index
-                        // points at the contact that was not yet added, and the next call starts
-                        // with it.
-                        currentItemIndex = j;
-
                         // At most MAX_CHUNK_SIZE contacts per call. For example, 450 contacts in
                         // one enabled folder come back as 200, 200 and then 50 over three calls.
                         if (cnt >= MAX_CHUNK_SIZE) break;
@@ -340,6 +330,11 @@ namespace EWSConnector
                         contacts.Add(curContact);
 
                         cnt++;
+
+                        // Recorded after each added contact. When the chunk is full, this index
+                        // points at the contact that was not yet added, and the next call starts
+                        // with it.
+                        currentItemIndex = j + 1;
                     }
 
                     // Leaving here skips the reset below, so currentItemIndex keeps the position
@@ -349,7 +344,7 @@ namespace EWSConnector
                     // Once the last item of the last folder has been passed, the folder index is
                     // moved past the end. Later calls then skip the loop and return an empty
                     // array, which tells the caller there is nothing more.
-                    if (currentItemIndex == (currentFolderContacts.Count - 1) && currentFolderIndex == (folders.Count - 1))
+                    if (currentItemIndex == currentFolderContacts.Count && currentFolderIndex == (folders.Count - 1))
                     {
                         currentFolderIndex = folders.Count;
                     }
