@@ -476,7 +476,7 @@ namespace XMPPMessenger
 		}
 		private IntPtr WndProc(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
 		{
-			if (msg == Utils.WM_WTSSESSION_CHANGE)
+			if (msg == Defines.WM_WTSSESSION_CHANGE)
 			{
 				// The returned task is not awaited. The message is marked handled so it goes no
 				// further.

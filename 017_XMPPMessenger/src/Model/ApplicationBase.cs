@@ -35,6 +35,10 @@ namespace XMPPMessenger.Model
         public ConnectionManager ConnectionManager { get; }
         public AppInformationManager AppInformationManager { get; } = new AppInformationManager();
         public AudioManager AudioManager { get; private set; }
+        /// <summary>
+        /// Screen lock auto-away; registered for the main window when it is shown.
+        /// </summary>
+        public WTSSessionHandler WTSSessionHandler { get; private set; }
 
         public CultureInfo Culture { get; set; }
         /// <summary>
@@ -94,6 +98,8 @@ namespace XMPPMessenger.Model
         /// </summary>
         public async void WindowLoaded()
         {
+            WTSSessionHandler = new WTSSessionHandler(this, Application.Current.MainWindow);
+
             if (Settings.GetBoolValue(typeof(SettingStatusOnStart)) == true)
             {
                 EVENTS.XmppConnected += OnFirstConnected;
@@ -117,6 +123,7 @@ namespace XMPPMessenger.Model
                 await PresenceHandler.SetPEPStatusAsync(Settings.GetIntValue(typeof(SettingStatusOnCloseStatus)) ?? PresenceDefines.PEP_STATE_AWAY,
                     Settings.GetStringValue(typeof(SettingStatusOnCloseMessage)), PresenceHelper.StateSource.AppStop);
             }
+            WTSSessionHandler?.Unregister(Application.Current.MainWindow);
             shutdownTokenSource.Cancel();
         }
     }

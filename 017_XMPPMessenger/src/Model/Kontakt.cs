@@ -310,7 +310,7 @@ namespace XMPPMessenger.Model
                     };
                 }
                 // ignore completly. No state, no statemessage
-                else if (e.State != StateType.NoJid)
+                else if (e.State != (int)StateType.NoJid)
                 {
                     // The existing object is changed in place, so the PresenceInfo setter does not
                     // run. That is why both notifications are raised by hand below.

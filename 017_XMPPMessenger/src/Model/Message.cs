@@ -120,6 +120,20 @@ namespace XMPPMessenger.Model
 
         public string Subject { get; set; }
 
+        private System.Windows.UIElement formattedTextControl;
+        /// <summary>
+        /// The text as the chat view formats it (links, numbers), shown by the timeline template.
+        /// </summary>
+        public System.Windows.UIElement FormattedTextControl
+        {
+            get => formattedTextControl;
+            set
+            {
+                formattedTextControl = value;
+                OnPropertyChanged(nameof(FormattedTextControl));
+            }
+        }
+
         public TextMessage() : base()
         {
             Type = CommonDefines.MessageType.Text;

@@ -296,24 +296,24 @@ namespace XMPPMessenger.Model
                         // Statuses not listed here leave Status at the CallHistoryItem default.
                         switch(callHistoryResponse.Status)
                         {
-                            case BelroRa.CallHistoryResponseStatus.Missed:
+                            case BelroRa.CallHistoryResponseStatus.Incoming_Missed:
                                 callHistoryItem.Status = CallHistoryItem.CallStatusType.Missed;
                                 break;
-                            case BelroRa.CallHistoryResponseStatus.Answer:
+                            case BelroRa.CallHistoryResponseStatus.Incoming_Received:
                                 callHistoryItem.Status = CallHistoryItem.CallStatusType.Incoming;
                                 break;
-                            case BelroRa.CallHistoryResponseStatus.Phoning:
+                            case BelroRa.CallHistoryResponseStatus.Outgoing:
                                 callHistoryItem.Status = CallHistoryItem.CallStatusType.Outgoing;
                                 break;
-                            case BelroRa.CallHistoryResponseStatus.Forbidden:
+                            case BelroRa.CallHistoryResponseStatus.Outgoing_Forbidden:
                                 callHistoryItem.Status = CallHistoryItem.CallStatusType.OutgoingForbidden;
                                 break;
                         }
 
                         // Only answered and missed calls count as inbound. Every other status,
                         // including unknown ones, is treated as outbound.
-                        if ((callHistoryResponse.Status == BelroRa.CallHistoryResponseStatus.Answer)
-                            || (callHistoryResponse.Status == BelroRa.CallHistoryResponseStatus.Missed))
+                        if ((callHistoryResponse.Status == BelroRa.CallHistoryResponseStatus.Incoming_Received)
+                            || (callHistoryResponse.Status == BelroRa.CallHistoryResponseStatus.Incoming_Missed))
                             callHistoryItem.Direction = Direction.In;
                         else
                             callHistoryItem.Direction = Direction.Out;
@@ -637,7 +637,7 @@ namespace XMPPMessenger.Model
                             case BelroRa.ProvisionSettingResponseProvisionLevel.Section:
                                 s.ProvisionLevel = Setting.ProvisionLevelType.Section;
                                 break;
-                            case BelroRa.ProvisionSettingResponseProvisionLevel.User:
+                            case BelroRa.ProvisionSettingResponseProvisionLevel.Sip:
                                 s.ProvisionLevel = Setting.ProvisionLevelType.User;
                                 break;
                             // Unknown provision levels fall back to User.
@@ -750,17 +750,13 @@ namespace XMPPMessenger.Model
         {
             ICollection<BelroRa.Anonymous> types = new List<BelroRa.Anonymous>();
             if ((type & 1) == 1)
-                types.Add(BelroRa.Anonymous.Missed);
+                types.Add(BelroRa.Anonymous.Incoming_Missed);
             if ((type & 4) == 4)
-                types.Add(BelroRa.Anonymous.Incoming);
+                types.Add(BelroRa.Anonymous.Incoming_Received);
             if ((type & 2) == 2)
                 types.Add(BelroRa.Anonymous.Outgoing);
             if ((type & 32) == 32)
-                types.Add(BelroRa.Anonymous.OutgoingForbidden);
-            if ((type & 16) == 16)
-                types.Add(BelroRa.Anonymous.Callforwarded);
-            if ((type & 8) == 8)
-                types.Add(BelroRa.Anonymous.Voicemail);
+                types.Add(BelroRa.Anonymous.Outgoing_Forbidden);
 
             return types;
         }
@@ -845,12 +841,12 @@ namespace XMPPMessenger.Model
         {
             switch (type)
             {
-                case BelroRa.CallHistoryResponseStatus.Phoning:
-                case BelroRa.CallHistoryResponseStatus.Forbidden:
+                case BelroRa.CallHistoryResponseStatus.Outgoing:
+                case BelroRa.CallHistoryResponseStatus.Outgoing_Forbidden:
                     return 1;
-                case BelroRa.CallHistoryResponseStatus.Answer:
+                case BelroRa.CallHistoryResponseStatus.Incoming_Received:
                     return 4;
-                case BelroRa.CallHistoryResponseStatus.Missed:
+                case BelroRa.CallHistoryResponseStatus.Incoming_Missed:
                     return 2;
                 default:
                     return 0;
@@ -863,56 +859,44 @@ namespace XMPPMessenger.Model
         {
             switch(type)
             {
-                case BelroRa.PhoneBookPrivatePhoneNumberType.Unknown:
+                case BelroRa.PhoneBookPrivatePhoneNumberType.UNKNOWN:
                     return PhoneNumberType.Unknown;
-                case BelroRa.PhoneBookPrivatePhoneNumberType.Assistant:
+                case BelroRa.PhoneBookPrivatePhoneNumberType.ASSISTANT:
                     return PhoneNumberType.Assistant;
-                case BelroRa.PhoneBookPrivatePhoneNumberType.AssistantPhone:
-                    return PhoneNumberType.AssistantPhone;
-                case BelroRa.PhoneBookPrivatePhoneNumberType.BusinessFax:
-                    return PhoneNumberType.BusinessFax;
-                case BelroRa.PhoneBookPrivatePhoneNumberType.Business:
+                case BelroRa.PhoneBookPrivatePhoneNumberType.FAX_BUSINESS:
+                    return PhoneNumberType.FaxBusiness;
+                case BelroRa.PhoneBookPrivatePhoneNumberType.BUSINESS:
                     return PhoneNumberType.Business;
-                case BelroRa.PhoneBookPrivatePhoneNumberType.BusinessExtension:
-                    return PhoneNumberType.BusinessExtension;
-                case BelroRa.PhoneBookPrivatePhoneNumberType.CarPhone:
-                    return PhoneNumberType.CarPhone;
-                case BelroRa.PhoneBookPrivatePhoneNumberType.Company:
+                case BelroRa.PhoneBookPrivatePhoneNumberType.BUSINESS_2:
+                    return PhoneNumberType.Business2;
+                case BelroRa.PhoneBookPrivatePhoneNumberType.CAR:
+                    return PhoneNumberType.Car;
+                case BelroRa.PhoneBookPrivatePhoneNumberType.COMPANY:
                     return PhoneNumberType.Company;
-                case BelroRa.PhoneBookPrivatePhoneNumberType.Home:
-                    return PhoneNumberType.Home;
-                case BelroRa.PhoneBookPrivatePhoneNumberType.HomeFax:
-                    return PhoneNumberType.HomeFax;
+                case BelroRa.PhoneBookPrivatePhoneNumberType.PRIVATE:
+                    return PhoneNumberType.Private;
+                case BelroRa.PhoneBookPrivatePhoneNumberType.FAX_PRIVATE:
+                    return PhoneNumberType.FaxPrivate;
                 case BelroRa.PhoneBookPrivatePhoneNumberType.ISDN:
-                    return PhoneNumberType.ISDN;
-                case BelroRa.PhoneBookPrivatePhoneNumberType.Mobile:
+                    return PhoneNumberType.Isdn;
+                case BelroRa.PhoneBookPrivatePhoneNumberType.MOBILE:
                     return PhoneNumberType.Mobile;
-                case BelroRa.PhoneBookPrivatePhoneNumberType.Other:
+                case BelroRa.PhoneBookPrivatePhoneNumberType.OTHER:
                     return PhoneNumberType.Other;
-                case BelroRa.PhoneBookPrivatePhoneNumberType.OtherFax:
-                    return PhoneNumberType.OtherFax;
-                case BelroRa.PhoneBookPrivatePhoneNumberType.Pager:
+                case BelroRa.PhoneBookPrivatePhoneNumberType.FAX_OTHER:
+                    return PhoneNumberType.FaxOther;
+                case BelroRa.PhoneBookPrivatePhoneNumberType.PAGER:
                     return PhoneNumberType.Pager;
-                case BelroRa.PhoneBookPrivatePhoneNumberType.Primary:
-                    return PhoneNumberType.Primary;
-                case BelroRa.PhoneBookPrivatePhoneNumberType.Radio:
+                case BelroRa.PhoneBookPrivatePhoneNumberType.MAIN:
+                    return PhoneNumberType.Main;
+                case BelroRa.PhoneBookPrivatePhoneNumberType.RADIO:
                     return PhoneNumberType.Radio;
-                case BelroRa.PhoneBookPrivatePhoneNumberType.Telex:
+                case BelroRa.PhoneBookPrivatePhoneNumberType.TELEX:
                     return PhoneNumberType.Telex;
-                case BelroRa.PhoneBookPrivatePhoneNumberType.TTY:
-                    return PhoneNumberType.TTY;
-                case BelroRa.PhoneBookPrivatePhoneNumberType.VisitorFax:
-                    return PhoneNumberType.VisitorFax;
-                case BelroRa.PhoneBookPrivatePhoneNumberType.Voice:
-                    return PhoneNumberType.Voice;
-                case BelroRa.PhoneBookPrivatePhoneNumberType.TeamSIPId:
-                    return PhoneNumberType.TeamSIPId;
-                case BelroRa.PhoneBookPrivatePhoneNumberType.Web:
-                    return PhoneNumberType.Web;
-                case BelroRa.PhoneBookPrivatePhoneNumberType.Email:
-                    return PhoneNumberType.Email;
-                case BelroRa.PhoneBookPrivatePhoneNumberType.Fax:
-                    return PhoneNumberType.Fax;
+                case BelroRa.PhoneBookPrivatePhoneNumberType.TEXTPHONE:
+                    return PhoneNumberType.Textphone;
+                case BelroRa.PhoneBookPrivatePhoneNumberType.INTERN:
+                    return PhoneNumberType.Intern;
         }
             return PhoneNumberType.Unknown;
         }

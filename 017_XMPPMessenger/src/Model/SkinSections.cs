@@ -8,6 +8,14 @@ namespace XMPPMessenger.Model
     {
         [XmlElement("MessageCornerRadius")]
         public double MessageCornerRadius { get; set; }
+        [XmlElement("IncomingMessageBackgroundColor")]
+        public string IncomingMessageBackgroundColor { get; set; }
+        [XmlElement("OutgoingMessageBackgroundColor")]
+        public string OutgoingMessageBackgroundColor { get; set; }
+        [XmlElement("IncomingMessageForegroundColor")]
+        public string IncomingMessageForegroundColor { get; set; }
+        [XmlElement("OutgoingMessageForegroundColor")]
+        public string OutgoingMessageForegroundColor { get; set; }
     }
 
     public class PresenceSkin

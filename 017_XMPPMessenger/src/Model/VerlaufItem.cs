@@ -19,7 +19,8 @@ namespace XMPPMessenger.Model
             MissedCall,
             Voicemail,
             Contact,
-            Unknown
+            Unknown,
+            Call
         }
 
         private Jid jid;

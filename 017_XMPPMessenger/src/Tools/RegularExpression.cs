@@ -11,7 +11,7 @@ namespace XMPPMessenger.Tools
     public static class RegularExpression
     {
         public const string EmailPattern = @"[A-Za-z0-9._%+-]+@[A-Za-z0-9.-]+\.[A-Za-z]{2,}";
-        public const string UriPattern = @"(https?://|www\.)[^\s<>""]+";
+        public const string UriPattern = @"(https?://|www\.)[^\s<>""]*[^\s<>"".,;:!?)]";
         public const string PhonenumberPattern = @"\+?\d[\d /()-]{4,}\d";
 
         /// <summary>

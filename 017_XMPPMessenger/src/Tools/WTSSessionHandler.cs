@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Interop;
 using log4net;
+using TeamSIPHelper;
 using XMPPMessenger.Model;
 using System.Reflection;
 
@@ -87,13 +88,13 @@ namespace XMPPMessenger.Tools
         private int initialSessionId;
 
         /// <summary>
-        /// The constructor only stores the handler and the current session id; it does not register
-        /// for notifications.
+        /// Registers the window for the session notifications of this session (flag 0).
         /// </summary>
         public WTSSessionHandler(ApplicationBase applicationBase, Window window)
         {
             this.applicationBase = applicationBase;
             initialSessionId = Process.GetCurrentProcess().SessionId;
+            WTSRegisterSessionNotification(new WindowInteropHelper(window).Handle, 0);
         }
 
         /// <summary>

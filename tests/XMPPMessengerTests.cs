@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using Microsoft.Win32;
+using XMPPMessenger.Business.Audio;
+using XMPPMessenger.Model;
+using XMPPMessenger.Tools;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The messenger's WPF-free logic: the settings store and the chat text split.</summary>
+    public class XMPPMessengerTests
+    {
+        [Fact]
+        public void SettingsObjectsSurviveTheStoreEncoding()
+        {
+            var device = new AudioDevice { Name = "Headset", DirectSoundModuleName = "{0.0.1}", Channels = 2, ProductGuid = Guid.NewGuid() };
+            string stored = Settings.SerializeSettingsObject(Settings.StoreTargetType.DatabaseLocal, device);
+            var loaded = (AudioDevice)Settings.DeserializeSettingsObject(stored);
+            Assert.Equal("Headset", loaded.Name);
+            Assert.Equal("{0.0.1}", loaded.DirectSoundModuleName);
+            Assert.Equal(2, loaded.Channels);
+            Assert.Equal(device.ProductGuid, loaded.ProductGuid);
+
+            Assert.Equal(false, Settings.DeserializeSettingsObject(Settings.SerializeSettingsObject(Settings.StoreTargetType.DatabaseLocal, false)));
+            Assert.Equal("true", Settings.SerializeSettingsObject(Settings.StoreTargetType.DatabaseServer, true));
+            Assert.Null(Settings.DeserializeSettingsObject("plain"));
+        }
+
+        [Fact]
+        public void RegistryValuesOverlayTheDefaults()
+        {
+            using (var key = Registry.CurrentUser.CreateSubKey(@"Software\Quarolin\TeamSIP 2go\NET\"))
+            {
+                key.SetValue("idleAutoAwayTime", "7");
+                key.SetValue("minimizeInsteadOfClose", Settings.SerializeSettingsObject(Settings.StoreTargetType.DatabaseLocal, true));
+                key.SetValue("imnotifyfile", "");
+            }
+            var settings = new Settings(null);
+            settings.Initialize();
+
+            Assert.Equal(7, settings.GetIntValue(typeof(SettingIdleAutoAwayTime)));
+            Assert.True(settings.GetBoolValue(typeof(SettingMinimizeInsteadOfClose)));
+            Assert.True(settings.GetBoolValue(typeof(SettingPlayNotifySound)));
+            Assert.Equal("", settings.GetStringValue(typeof(SettingNotifySoundFile)));
+            Assert.Null(settings.GetIntValue(typeof(SettingWindowLeft)));
+            Assert.Throws<ArgumentException>(() => settings.GetIntValue(typeof(string)));
+        }
+
+        [Fact]
+        public void ChatTextIsSplitIntoLinksMailsAndNumbers()
+        {
+            var chunks = new List<TextChunk> { new TextChunk { Type = TextChunk.ChunkType.Text, Text = "Mail an anna@example.org oder www.example.org, Tel. +49 30 1234567." } };
+            Utils.SplitText(RegularExpression.EmailPattern, TextChunk.ChunkType.Email, ref chunks);
+            Utils.SplitText(RegularExpression.UriPattern, TextChunk.ChunkType.Uri, ref chunks);
+            Utils.SplitText(RegularExpression.PhonenumberPattern, TextChunk.ChunkType.Phonenumber, ref chunks);
+
+            Assert.Equal(new[] { "Mail an ", "anna@example.org", " oder ", "www.example.org", ", Tel. ", "+49 30 1234567", "." }, chunks.ConvertAll(c => c.Text));
+            Assert.Equal(TextChunk.ChunkType.Email, chunks[1].Type);
+            Assert.Equal(TextChunk.ChunkType.Uri, chunks[3].Type);
+            Assert.Equal(TextChunk.ChunkType.Phonenumber, chunks[5].Type);
+        }
+    }
+}
