@@ -1,14 +1,16 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Microsoft.Win32;
 using XMPPMessenger.Business.Audio;
 using XMPPMessenger.Model;
 using XMPPMessenger.Tools;
+using XMPPMessenger.Tools.Audio;
 using Xunit;
 
 namespace Tests
 {
-    /// <summary>The messenger's WPF-free logic: the settings store and the chat text split.</summary>
+    /// <summary>The messenger's WPF-free logic: the settings store, the chat text split and voice messages.</summary>
     public class XMPPMessengerTests
     {
         [Fact]
@@ -59,6 +61,34 @@ namespace Tests
             Assert.Equal(TextChunk.ChunkType.Email, chunks[1].Type);
             Assert.Equal(TextChunk.ChunkType.Uri, chunks[3].Type);
             Assert.Equal(TextChunk.ChunkType.Phonenumber, chunks[5].Type);
+        }
+
+        [Fact]
+        public void VoiceMessageIsStoredAsOggOpusAndDecodedToWav()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "voice-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            var pcm = new byte[48000 * 2];
+            for (int i = 0; i < 48000; i++)
+            {
+                short v = (short)(8000 * Math.Sin(2 * Math.PI * 440 * i / 48000));
+                pcm[2 * i] = (byte)v;
+                pcm[2 * i + 1] = (byte)(v >> 8);
+            }
+
+            Assert.True(new OpusRecorder(null).WriteOpusFile(Path.Combine(dir, "memo.opus"), pcm));
+            string wav = OpusRecorder.DecodeOpusFile(Path.Combine(dir, "memo.opus"));
+
+            using (var reader = new NAudio.Wave.WaveFileReader(wav))
+            {
+                Assert.InRange(reader.SampleCount, 48000, 48000 + 960);
+                var decoded = new byte[reader.Length];
+                reader.Read(decoded, 0, decoded.Length);
+                double sum = 0;
+                for (int i = 0; i < decoded.Length / 2; i++)
+                    sum += Math.Pow(BitConverter.ToInt16(decoded, 2 * i), 2);
+                Assert.InRange(Math.Sqrt(sum / (decoded.Length / 2)), 3000, 8000);
+            }
         }
     }
 }
