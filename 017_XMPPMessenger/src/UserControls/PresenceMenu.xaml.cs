@@ -1,8 +1,9 @@
 namespace XMPPMessenger.UserControls
 {
-  using CSharpControls.Wpf;
   using log4net.Core;
   using Model;
+  using AppEvents = XMPPMessenger.Model.AppEvents;
+  using DTO = XMPPMessenger.Model.DTO;
   using System;
   using System.Collections.ObjectModel;
   using System.Reflection;

@@ -1,3 +1,5 @@
+using AppEvents = XMPPMessenger.Model.AppEvents;
+
 namespace XMPPMessenger.ViewModel
 {
     using System;
