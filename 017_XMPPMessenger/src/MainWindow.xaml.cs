@@ -65,6 +65,7 @@ namespace XMPPMessenger
 			applicationBase.EVENTS.SettingsLoaded += OnSettingsLoaded;
 			applicationBase.EVENTS.ForceRefreshBindings += OnForceRefreshBindings;
 			applicationBase.EVENTS.LoginFailed += OnLoginFailed;
+			applicationBase.EVENTS.OpenSettings += OnOpenSettings;
 
 			Switcher.mainWindow = this;
 			TitleText = Utils.WhitelabelProductname;
@@ -393,6 +394,18 @@ namespace XMPPMessenger
 				AppInformationManager.AppInformationType.Error, true,
 				AppInformationManager.AppInformationDestructMode.Manual);
 		}
+		/// <summary>
+		/// The service asks to show the settings (raised off the UI thread by the IPC client).
+		/// </summary>
+		private void OnOpenSettings(object sender, EventArgs e)
+		{
+			Application.Current?.Dispatcher.BeginInvoke((Action)(() =>
+			{
+				Switcher.Switch(new SettingsPage(applicationBase));
+				Utils.BringToFront(this);
+			}));
+		}
+
 		private async void Window_Loaded(object sender, RoutedEventArgs e)
 		{
 			// load window size and position
