@@ -12,6 +12,7 @@ using XMPPMessenger.Model;
 using XMPPMessenger.Model.DTO;
 using XMPPMessenger.Tools;
 using Constants = XMPPMessenger.Tools.Constants;
+using NotConnectedException = XMPPService.NotConnectedException;
 
 namespace XMPPMessenger {
 	/// <summary>

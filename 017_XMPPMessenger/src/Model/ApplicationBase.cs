@@ -15,7 +15,7 @@ namespace XMPPMessenger.Model
     /// The hub App creates: events, app data, settings, skin and the handlers of each job, all
     /// sharing this one instance.
     /// </summary>
-    public partial class ApplicationBase
+    public class ApplicationBase
     {
         private static readonly ILog log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
@@ -39,6 +39,10 @@ namespace XMPPMessenger.Model
         /// Screen lock auto-away; registered for the main window when it is shown.
         /// </summary>
         public WTSSessionHandler WTSSessionHandler { get; private set; }
+        /// <summary>
+        /// The notification popup (View.Popup.Notification adds to it).
+        /// </summary>
+        public View.NotifierWindow NOTIFIER { get; set; }
 
         public CultureInfo Culture { get; set; }
         /// <summary>
@@ -99,6 +103,7 @@ namespace XMPPMessenger.Model
         public async void WindowLoaded()
         {
             WTSSessionHandler = new WTSSessionHandler(this, Application.Current.MainWindow);
+            NOTIFIER = new View.NotifierWindow(this);
 
             if (Settings.GetBoolValue(typeof(SettingStatusOnStart)) == true)
             {

@@ -9,7 +9,7 @@ namespace XMPPMessenger.Model
     /// turn them into the app's model (ConnectionManager, ChatHandler, PresenceHandler) and by the
     /// views.
     /// </summary>
-    public partial class ApplicationEvents
+    public class ApplicationEvents
     {
         public event EventHandler XmppConnected;
         public void RaiseXmppConnected(EventArgs e) => XmppConnected?.Invoke(this, e);
@@ -55,6 +55,9 @@ namespace XMPPMessenger.Model
 
         public event EventHandler ForceRefreshBindings;
         public void RaiseForceRefreshBindings(EventArgs e) => ForceRefreshBindings?.Invoke(this, e);
+
+        public event EventHandler<NotificationWindowClickEventArgs> NotificationWindowClick;
+        public void RaiseNotificationWindowClick(NotificationWindowClickEventArgs e) => NotificationWindowClick?.Invoke(this, e);
 
         public event EventHandler<OpenChatEventArgs> OpenChat;
         public void RaiseOpenChat(OpenChatEventArgs e) => OpenChat?.Invoke(this, e);

@@ -5,6 +5,7 @@ using log4net;
 using TeamSIPHelper;
 using XMPPMessenger.Model.AppEvents;
 using XMPPMessenger.Tools;
+using NotConnectedException = XMPPService.NotConnectedException;
 
 namespace XMPPMessenger.Model
 {

@@ -69,14 +69,26 @@ namespace XMPPMessenger.Model
             applicationBase.AppData.MyXmppUsername = authInfo.ImUserName;
 
             await applicationBase.XMPP.ConnectAsync(authInfo.ImServer, authInfo.ImUserName, authInfo.ImPassword, XmppPort, applicationBase.AppData.MyUsername);
+
+            // The company's participants and the speed dials join the contact lookup.
+            await ((App)System.Windows.Application.Current).Container.GetInstance<IContactManager>().DoPostLoginTasks();
         }
 
-        private void OnLowLevelXmppConnected(object sender, LowLevelXmppConnectedEventArgs e)
+        /// <summary>
+        /// Connected: speed dials not yet subscribed are subscribed, and subscription requests that
+        /// came in while the app was away are handed on like new ones.
+        /// </summary>
+        private async void OnLowLevelXmppConnected(object sender, LowLevelXmppConnectedEventArgs e)
         {
             applicationBase.AppData.XmppConnected = true;
             if (!string.IsNullOrWhiteSpace(e.Jid))
                 applicationBase.AppData.MyJid = new Jid(e.Jid);
             applicationBase.EVENTS.RaiseXmppConnected(EventArgs.Empty);
+
+            await applicationBase.RosterManager.SubscribeAllSpeeddialsAsync();
+            var pending = await applicationBase.XMPP.GetPendingSubscriptionRequestsAsync();
+            foreach (var from in pending ?? new System.Collections.Generic.List<string>())
+                applicationBase.EVENTS.RaiseOnSubscriptionRequest(new SubscriptionRequestEventArgs { From = from });
         }
 
         private void OnLowLevelXmppDisconnected(object sender, LowLevelXmppDisconnectedEventArgs e)

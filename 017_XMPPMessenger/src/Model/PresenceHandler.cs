@@ -11,6 +11,7 @@ using System.Windows.Documents;
 using TeamSIPHelper;
 using XMPPMessenger.Model.AppEvents;
 using XMPPMessenger.Tools;
+using NotConnectedException = XMPPService.NotConnectedException;
 
 namespace XMPPMessenger.Model
 {
@@ -75,7 +76,7 @@ namespace XMPPMessenger.Model
             {
                 await applicationBase.XMPP.SetPEPStatusAsync(state, message, (int)source, validUntilTimestamp);
             }
-            catch (XMPPMessenger.Tools.NotConnectedException)
+            catch (NotConnectedException)
             {
                 return PresenceHelper.ReturnCode.NotConnected;
             }

@@ -8,6 +8,7 @@ using System.Linq;
 using TeamSIPHelper;
 using XMPPMessenger.Model.DTO;
 using XMPPMessenger.Tools;
+using NotConnectedException = XMPPService.NotConnectedException;
 
 namespace XMPPMessenger.Model {
     /// <summary>

@@ -11,7 +11,7 @@ namespace XMPPMessenger.Model
     /// One settings value under its key, as kept by Settings, loaded from the stores and
     /// provisioned by the server.
     /// </summary>
-    public class Setting
+    public class Setting : System.ComponentModel.INotifyPropertyChanged
     {
         private static readonly log4net.ILog log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
@@ -26,8 +26,29 @@ namespace XMPPMessenger.Model
             User
         }
 
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
         public string KeyName { get; set; }
-        public object Value { get; set; }
+
+        private object value;
+        /// <summary>
+        /// A setting handed out for binding (Settings.GetSetting) saves itself when the view
+        /// changes it.
+        /// </summary>
+        public object Value
+        {
+            get => value;
+            set
+            {
+                bool changed = !Equals(this.value, value);
+                this.value = value;
+                PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(Value)));
+                if (changed && SaveOnChange)
+                    Save();
+            }
+        }
+
+        internal bool SaveOnChange { get; set; }
         public long KeyId { get; set; }
         public bool ClientOnly { get; set; }
         public bool Readonly { get; set; }
@@ -41,7 +62,7 @@ namespace XMPPMessenger.Model
         public Setting(string keyName, object value)
         {
             KeyName = keyName;
-            Value = value;
+            this.value = value;
         }
 
         /// <summary>

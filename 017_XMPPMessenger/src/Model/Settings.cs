@@ -432,12 +432,14 @@ namespace XMPPMessenger.Model
             if (values.TryGetValue(key, out Setting setting))
             {
                 settingsListMutex.Release();
+                setting.SaveOnChange = true;
                 return setting;
             }
 
             // Not available so use default value and store
             var defaultValue = ((SettingsDefaultValueAttribute)settingType.GetCustomAttribute(typeof(SettingsDefaultValueAttribute))).Value;
             setting = new Setting(key, defaultValue);
+            setting.SaveOnChange = true;
             values[key] = setting;
 
             settingsListMutex.Release();

@@ -10,6 +10,7 @@ using XMPPMessenger.Model.AppEvents;
 using XMPPMessenger.Model.DTO;
 using XMPPMessenger.Tools;
 using XMPPMessenger.ViewModel;
+using NotConnectedException = XMPPService.NotConnectedException;
 
 namespace XMPPMessenger.UserControls
 {

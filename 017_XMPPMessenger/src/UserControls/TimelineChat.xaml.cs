@@ -19,11 +19,14 @@ using TeamSIPHelper;
 using XMPPMessenger.Business.Audio;
 using XMPPMessenger.Converter;
 using XMPPMessenger.Model;
+using XMPPMessenger.View.Popup;
 using XMPPMessenger.Properties;
 using XMPPMessenger.Tools;
 using XMPPMessenger.Tools.Audio;
 using XMPPMessenger.View;
 using XMPPMessenger.ViewModel;
+using AppEvents = XMPPMessenger.Model.AppEvents;
+using NotConnectedException = XMPPService.NotConnectedException;
 
 namespace XMPPMessenger.UserControls
 {

@@ -15,6 +15,7 @@ using XMPPMessenger.Model.AppEvents;
 using XMPPMessenger.Tools;
 using XMPPMessenger.UserControls;
 using static TeamSIPHelper.CommonDefines;
+using NotConnectedException = XMPPService.NotConnectedException;
 
 #pragma warning disable CS4014
 

@@ -62,6 +62,16 @@ namespace XMPPMessenger.Model.AppEvents
         public int State { get; set; }
     }
 
+    public class NotificationWindowClickEventArgs : EventArgs
+    {
+        public NotificationInfo Info { get; }
+
+        public NotificationWindowClickEventArgs(NotificationInfo info)
+        {
+            Info = info;
+        }
+    }
+
     public class OpenChatEventArgs : EventArgs
     {
         public Jid OtherParty { get; }
