@@ -14,12 +14,39 @@ namespace Microsoft.Office.Interop.Outlook
         NameSpace Session { get; }
         NameSpace GetNamespace(string Type);
         void Quit();
+        Explorer ActiveExplorer();
+        string Version { get; }
     }
 
-    public class ApplicationClass : Application
+    public delegate void ApplicationEvents_11_QuitEventHandler();
+
+    public interface ApplicationEvents_11_Event
     {
-        // Outlook runs once per user, so every Application sees the same session.
+        event ApplicationEvents_11_QuitEventHandler Quit;
+    }
+
+    public class ApplicationClass : Application, ApplicationEvents_11_Event
+    {
+        // Outlook runs once per user, so every Application sees the same session and window.
         private static NameSpace session;
+        private static Explorer explorer;
+        private ApplicationEvents_11_QuitEventHandler quit;
+
+        /// <summary>
+        /// The version Outlook reports, "16.0.0.0" unless the host sets another.
+        /// </summary>
+        public string Version { get; set; } = "16.0.0.0";
+
+        public Explorer ActiveExplorer()
+        {
+            return explorer ?? (explorer = new Explorer(Session));
+        }
+
+        event ApplicationEvents_11_QuitEventHandler ApplicationEvents_11_Event.Quit
+        {
+            add { quit += value; }
+            remove { quit -= value; }
+        }
 
         public NameSpace Session
         {
@@ -36,17 +63,23 @@ namespace Microsoft.Office.Interop.Outlook
         /// </summary>
         public void Quit()
         {
+            quit?.Invoke();
             session = null;
+            explorer = null;
         }
     }
 
     public enum OlDefaultFolders
     {
+        olFolderInbox = 6,
+        olFolderCalendar = 9,
         olFolderContacts = 10,
     }
 
     public enum OlItemType
     {
+        olMailItem = 0,
+        olAppointmentItem = 1,
         olContactItem = 2,
     }
 
@@ -87,13 +120,26 @@ namespace Microsoft.Office.Interop.Outlook
         }
 
         /// <summary>
-        /// The first contact folder of the first store.
+        /// The item type a folder added with Folders.Add(Name, FolderType) holds.
+        /// </summary>
+        internal static OlItemType ItemTypeOf(object FolderType)
+        {
+            switch (FolderType as OlDefaultFolders?)
+            {
+                case OlDefaultFolders.olFolderInbox: return OlItemType.olMailItem;
+                case OlDefaultFolders.olFolderCalendar: return OlItemType.olAppointmentItem;
+                default: return OlItemType.olContactItem;
+            }
+        }
+
+        /// <summary>
+        /// The first folder of the first store that holds the folder type's items.
         /// </summary>
         public MAPIFolder GetDefaultFolder(OlDefaultFolders FolderType)
         {
             foreach (MAPIFolder folder in Folders[1].Folders)
             {
-                if (folder.DefaultItemType == OlItemType.olContactItem)
+                if (folder.DefaultItemType == ItemTypeOf(FolderType))
                 {
                     return folder;
                 }

@@ -5,6 +5,10 @@ namespace Microsoft.Office.Interop.Outlook
     public class ContactItem
     {
         public string FirstName { get; set; }
+        /// <summary>
+        /// First and last name as Outlook composes them.
+        /// </summary>
+        public string FullName => ((FirstName ?? "") + " " + (LastName ?? "")).Trim();
         public string LastName { get; set; }
         public string CompanyName { get; set; }
         public string FileAs { get; set; }

@@ -74,9 +74,11 @@ namespace Microsoft.Office.Interop.Outlook
             Regex like = new Regex("^" + Regex.Escape(value).Replace("%", ".*") + "$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             return item =>
             {
-                string actual = item.GetType().GetProperty(name).GetValue(item) as string;
-                if (actual == null) return false;
-                int c = string.Compare(actual, value, StringComparison.OrdinalIgnoreCase);
+                object raw = item.GetType().GetProperty(name)?.GetValue(item);
+                string actual = raw as string;
+                if (actual == null && !(raw is DateTime)) return false;
+                // Dates ("[End] >= '13.12.2026 10:00'") compare as dates written in the current culture.
+                int c = raw is DateTime ? ((DateTime)raw).CompareTo(DateTime.Parse(value)) : string.Compare(actual, value, StringComparison.OrdinalIgnoreCase);
                 switch (op)
                 {
                     case "LIKE": return like.IsMatch(actual);

@@ -1,0 +1,32 @@
+// Stands in for Outlook's appointment item (Microsoft.Office.Interop.Outlook): the properties the
+// calendar presence reads, as the host sets them.
+using System;
+
+namespace Microsoft.Office.Interop.Outlook
+{
+    public enum OlBusyStatus
+    {
+        olFree = 0,
+        olTentative = 1,
+        olBusy = 2,
+        olOutOfOffice = 3,
+    }
+
+    public enum OlSensitivity
+    {
+        olNormal = 0,
+        olPersonal = 1,
+        olPrivate = 2,
+        olConfidential = 3,
+    }
+
+    public class AppointmentItem
+    {
+        public DateTime Start { get; set; }
+        public DateTime End { get; set; }
+        public string Subject { get; set; }
+        public string Location { get; set; }
+        public OlSensitivity Sensitivity { get; set; }
+        public OlBusyStatus BusyStatus { get; set; } = OlBusyStatus.olBusy;
+    }
+}
