@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using FenviVex;
@@ -90,6 +91,25 @@ namespace Tests
             Assert.Contains("label=\"Mobil: 089 7654321\"", menu);
             // Carla's folder is not chosen.
             Assert.DoesNotContain("040 111", menu);
+        }
+
+        [DllImport("oleaut32.dll")]
+        static extern uint RegisterActiveObject([MarshalAs(UnmanagedType.IUnknown)] object punk, ref Guid rclsid, uint dwFlags, out uint pdwRegister);
+
+        // A softphone registered in the running object table when the add-in starts: its events
+        // reach the ribbon.
+        [Fact]
+        public void PhoneEventsReachTheRibbon()
+        {
+            var phone = new TeamSIP2go.Application();
+            Guid clsid = Guid.NewGuid();
+            Registry.ClassesRoot.CreateSubKey(@"TeamSIP2go.Application\CLSID").SetValue("", clsid.ToString("B"));
+            RegisterActiveObject(phone, ref clsid, 0, out uint registration);
+            var started = (TfRibbon)new TfAddIn().Load(outlook);
+            phone.ReceiveCall("Anna Meier", "030 1234567");
+            phone.InstantMessaging.State = TeamSIP2go.IMStatus.tcAway;
+            Assert.Equal("Anna Meier (030 1234567)", started.GetLabel(new RibbonControl { Id = "labelInfo" }));
+            Assert.True(started.GetPresencePressed(new RibbonControl { Tag = "tcAway" }));
         }
 
         [Fact]

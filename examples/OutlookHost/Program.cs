@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using Microsoft.Office.Core;
@@ -19,6 +20,9 @@ namespace OutlookHost
     /// </summary>
     static class Program
     {
+        [DllImport("oleaut32.dll")]
+        static extern uint RegisterActiveObject([MarshalAs(UnmanagedType.IUnknown)] object punk, ref Guid rclsid, uint dwFlags, out uint pdwRegister);
+
         static object ribbon;
         static XElement ui;
 
@@ -31,8 +35,9 @@ namespace OutlookHost
 
         class RibbonUI : IRibbonUI
         {
-            public void Invalidate() => Console.WriteLine("  (ribbon invalidated)");
-            public void InvalidateControl(string ControlID) => Console.WriteLine("  (ribbon control " + ControlID + " invalidated)");
+            // The host asks the callbacks again when it prints.
+            public void Invalidate() { }
+            public void InvalidateControl(string ControlID) { }
         }
 
         static string Option(string[] args, string name, string otherwise) =>
@@ -81,6 +86,15 @@ namespace OutlookHost
                 }
             };
 
+            // A running softphone (the automation object's stand-in, with one speed dial) registered
+            // in the running object table under the CLSID of its ProgID, as the softphone does it.
+            var phone = new TeamSIP2go.Application();
+            phone.SpeedDials.Add("Anna", "030 1234567", "anna@im.meier.de");
+            Guid clsid = new Guid("6F1C9F40-6C1B-4E0E-9C49-2D3A7B1E5A10");
+            Registry.ClassesRoot.CreateSubKey(@"TeamSIP2go.Application\CLSID").SetValue("", clsid.ToString("B"));
+            uint registration;
+            RegisterActiveObject(phone, ref clsid, 0, out registration);
+
             // Outlook loads the add-in: hands it the Application, asks for the ribbon, raises Startup.
             var addIn = new FenviVex.TfAddIn();
             IRibbonExtensibility extensibility = addIn.Load(outlook);
@@ -103,6 +117,13 @@ namespace OutlookHost
             ribbon.GetType().GetMethod((string)ui.Attribute("onLoad")).Invoke(ribbon, new object[] { new RibbonUI() });
             Console.WriteLine("status: " + Call(Control(ui, "labelStatus"), "getLabel"));
 
+            Console.WriteLine("the phone registers, Anna calls, the phone's presence goes to Do not disturb:");
+            phone.Register("user", true);
+            phone.ReceiveCall("Anna Meier", "030 1234567");
+            phone.InstantMessaging.State = TeamSIP2go.IMStatus.tcDoNotDisturb;
+            Console.WriteLine("  status: " + Call(Control(ui, "labelStatus"), "getLabel") + " | caller: " + Call(Control(ui, "labelInfo"), "getLabel") + " | " + Call(Control(ui, "labelLine"), "getLabel")
+                + " | Nicht stören pressed: " + Call(Control(ui, "presenceDoNotDisturb"), "getPressed"));
+
             Console.WriteLine("select the mail \"" + mail.Subject + "\" from " + mail.SenderName + ", open the dial menu:");
             outlook.ActiveExplorer().AddToSelection(mail);
             XElement menu = XElement.Parse((string)Call(Control(ui, "menuDial"), "getContent"));
@@ -113,8 +134,9 @@ namespace OutlookHost
             XElement first = menu.Elements().First(e => e.Name.LocalName == "button");
             Console.WriteLine("click \"" + first.Attribute("label").Value + "\": the phone's automation object is looked up (Marshal.GetActiveObject)");
             Call(first, "onAction");
+            Console.WriteLine("  the phone's calls: " + string.Join(", ", phone.Lines.Values) + " (none added: Marshal.GetActiveObject throws here)");
 
-            Console.WriteLine("presence \"Abwesend\": pressed afterwards = " + PressPresence("presenceAway"));
+            Console.WriteLine("press \"Abwesend\": pressed afterwards = " + PressPresence("presenceAway") + ", the phone's presence: " + phone.InstantMessaging.State);
 
             Console.WriteLine("open the options dialog:");
             var timer = new Timer { Interval = 1000, Enabled = Option(args, "options", "") == "close" };
