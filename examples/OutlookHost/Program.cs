@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
@@ -16,7 +17,8 @@ namespace OutlookHost
     /// the add-in, selects the mail and opens the ribbon's dial menu, dials, opens the options
     /// dialog and shuts the add-in down.
     ///   OutlookHost [version=16.0.0.0] [options=close]
-    /// options=close shows the dialog for a second, chooses "Kunden" and 6 speed dials, presses OK.
+    /// options=close shows the options dialog for a second, chooses "Kunden" and 6 speed dials and
+    /// presses OK, and closes the info dialog after printing it.
     /// </summary>
     static class Program
     {
@@ -92,6 +94,10 @@ namespace OutlookHost
             phone.SpeedDials.Add("Anna", "030 1234567", "anna@im.meier.de");
             Guid clsid = new Guid("6F1C9F40-6C1B-4E0E-9C49-2D3A7B1E5A10");
             Registry.ClassesRoot.CreateSubKey(@"TeamSIP2go.Application\CLSID").SetValue("", clsid.ToString("B"));
+            string phoneDir = Path.Combine(Path.GetTempPath(), "TeamSIP2go");
+            Directory.CreateDirectory(phoneDir);
+            File.WriteAllText(Path.Combine(phoneDir, "config.ini"), "[Branding]\nProductName=TeamSIP 2go Demo\n");
+            Registry.ClassesRoot.CreateSubKey(@"CLSID\" + clsid.ToString("B") + @"\LocalServer32").SetValue("", "\"" + Path.Combine(phoneDir, "TeamSIP2go.exe") + "\" /automation");
             uint registration;
             RegisterActiveObject(phone, ref clsid, 0, out registration);
 
@@ -145,6 +151,12 @@ namespace OutlookHost
                 timer.Stop();
                 foreach (Form form in System.Windows.Forms.Application.OpenForms.Cast<Form>().ToList())
                 {
+                    if (!form.Controls.OfType<CheckedListBox>().Any())
+                    {
+                        Console.WriteLine("  \"" + form.Text + "\": " + form.Controls.OfType<Label>().First().Text.Replace("\n", " / "));
+                        form.Close();
+                        continue;
+                    }
                     var folders = form.Controls.OfType<CheckedListBox>().First();
                     Console.WriteLine("  \"" + form.Text + "\": folders " + string.Join(", ", folders.Items.Cast<object>()));
                     folders.SetItemChecked(folders.Items.Cast<object>().ToList().FindIndex(f => f.ToString().StartsWith("Kunden")), true);
@@ -162,6 +174,10 @@ namespace OutlookHost
             {
                 Console.WriteLine("    " + entry.Attribute("label").Value);
             }
+
+            Console.WriteLine("open the info dialog:");
+            timer.Enabled = Option(args, "options", "") == "close";
+            Call(Control(ui, "buttonInfo"), "onAction");
 
             addIn.Unload();
             Console.WriteLine("add-in shut down");
