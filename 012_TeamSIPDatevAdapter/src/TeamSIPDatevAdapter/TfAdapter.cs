@@ -313,7 +313,8 @@ namespace TeamSIPDatevAdapter
             CallHistory.Synchronize(list);
 
             // Sende alle Anrufe, die noch auf abarbeitung der Anrufhistorie vom Team-SIP-Addon warten.
-            foreach (CallData item in QueuePendingDATEVKlicks)
+            // A copy: a click still unmatched is queued again while the queue is walked.
+            foreach (CallData item in QueuePendingDATEVKlicks.ToArray())
             {
                 // The foreach variable cannot be passed by ref, so a copy is passed.
                 CallData tmpData = item;

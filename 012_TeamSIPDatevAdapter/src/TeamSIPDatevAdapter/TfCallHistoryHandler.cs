@@ -193,7 +193,8 @@ namespace TeamSIPDatevAdapter
                             List<TfAdressat> tmpAdressaten;
                             List<TfInstitution> tmpInstitutionen;
                         
-                            Adapter.LookupAdressat(clientCallItem.Number, out tmpAdressaten, out tmpInstitutionen);
+                            // The index keys are compact E.123 numbers.
+                            Adapter.LookupAdressat(TfUtil.FormatNumber_E123(clientCallItem.Number, out _, out _, out _).Replace(" ", ""), out tmpAdressaten, out tmpInstitutionen);
 
                             if (tmpAdressaten != null && tmpAdressaten.Count > 0)
                             {                                
