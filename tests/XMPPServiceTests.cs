@@ -30,7 +30,7 @@ namespace Tests
 
             public Service()
             {
-                var start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "XMPPService.exe") + "\"") { UseShellExecute = false };
+                var start = new ProcessStartInfo("mono", "\"" + Path.Combine(Path.GetDirectoryName(typeof(XMPPServiceTests).Assembly.Location), "XMPPService.exe") + "\"") { UseShellExecute = false };
                 start.EnvironmentVariables["HOME"] = Home;
                 Process = Process.Start(start);
                 for (int i = 0; i < 200 && Port() <= 0; i++)
