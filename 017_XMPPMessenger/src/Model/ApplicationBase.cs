@@ -39,6 +39,7 @@ namespace XMPPMessenger.Model
         /// Screen lock auto-away; registered for the main window when it is shown.
         /// </summary>
         public WTSSessionHandler WTSSessionHandler { get; private set; }
+        public IdleAutoAwayHandler IdleAutoAwayHandler { get; private set; }
         /// <summary>
         /// The notification popup (View.Popup.Notification adds to it).
         /// </summary>
@@ -104,6 +105,7 @@ namespace XMPPMessenger.Model
         {
             WTSSessionHandler = new WTSSessionHandler(this, Application.Current.MainWindow);
             NOTIFIER = new View.NotifierWindow(this);
+            IdleAutoAwayHandler = new IdleAutoAwayHandler(this);
 
             if (Settings.GetBoolValue(typeof(SettingStatusOnStart)) == true)
             {
