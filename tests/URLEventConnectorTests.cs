@@ -12,12 +12,7 @@ namespace Tests
 {
     public class URLEventConnectorTests
     {
-        static readonly MemoryAppender Log = new MemoryAppender();
-
-        static URLEventConnectorTests()
-        {
-            log4net.Config.BasicConfigurator.Configure(Log);
-        }
+        static readonly MemoryAppender Log = new MemoryAppender { Name = "urls" };
 
         static Class Configure(params string[] namesAndValues)
         {
@@ -34,6 +29,11 @@ namespace Tests
         // Process.Start(url) throws Win32Exception after the URL is filled and logged.
         static string[] OpenedUrls(Class connector, params Action<OLEEventConnectorInfo>[] events)
         {
+            // Another part's assembly may have configured log4net anew since.
+            var root = ((log4net.Repository.Hierarchy.Hierarchy)log4net.LogManager.GetRepository()).Root;
+            if (root.GetAppender(Log.Name) == null)
+                log4net.Config.BasicConfigurator.Configure(Log);
+            root.Level = log4net.Core.Level.All;
             Log.Clear();
             var info = new OLEEventConnectorInfo { callerNumber = "030 1234567", callerName = "Müller & Söhne", callGuid = "g-42", callId = 42, duration = 95 };
             foreach (var e in events)
