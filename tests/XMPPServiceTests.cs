@@ -30,7 +30,9 @@ namespace Tests
 
             public Service()
             {
-                var start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "XMPPService.exe") + "\"") { UseShellExecute = false };
+                // the build's Mono launcher, so the process is named XMPPService as 006 looks for it
+                string folder = AppDomain.CurrentDomain.BaseDirectory;
+                var start = new ProcessStartInfo(Path.Combine(folder, "XMPPService"), "\"" + Path.Combine(folder, "XMPPService.exe") + "\"") { UseShellExecute = false };
                 start.EnvironmentVariables["HOME"] = Home;
                 Process = Process.Start(start);
                 for (int i = 0; i < 200 && Port() <= 0; i++)

@@ -116,9 +116,9 @@ namespace MessengerAdapter.IPC
 
                 // Handlers are attached before Open, so an Opened or Faulted raised during Open is
                 // not lost.
-                namedPipeProxy.Faulted += Client_Faulted;
-                namedPipeProxy.Opened += Client_Opened;
-                namedPipeProxy.Open();
+                ((IClientChannel)namedPipeProxy).Faulted += Client_Faulted;
+                ((IClientChannel)namedPipeProxy).Opened += Client_Opened;
+                ((IClientChannel)namedPipeProxy).Open();
             }
             catch (CommunicationException ce)
             {
@@ -158,7 +158,7 @@ namespace MessengerAdapter.IPC
                 {
                     // Reconnecting is skipped when the proxy is open or the factory is still
                     // opening. A null proxy, after a fault, always reconnects.
-                    if (namedPipeProxy.State == CommunicationState.Opened || namedPipeBindingFactory.State == CommunicationState.Opening) return;
+                    if (((IClientChannel)namedPipeProxy).State == CommunicationState.Opened || namedPipeBindingFactory.State == CommunicationState.Opening) return;
                 }
             }
             catch
@@ -182,12 +182,12 @@ namespace MessengerAdapter.IPC
             log.Debug("");
             try
             {
-                if (namedPipeProxy != null && namedPipeProxy.State == CommunicationState.Opened)
+                if (namedPipeProxy != null && ((IClientChannel)namedPipeProxy).State == CommunicationState.Opened)
                 {
                     // The service is told the client's name before the channel closes, and the
                     // close waits up to 5 seconds.
                     namedPipeProxy.Disconnect("Phone");
-                    namedPipeProxy.Close(new TimeSpan(0,0,5));
+                    ((IClientChannel)namedPipeProxy).Abort();   // Close() hangs under Mono
                     if (timer != null)
                     {
                         timer.Dispose();
@@ -245,7 +245,7 @@ namespace MessengerAdapter.IPC
             await namedPipeProxyMutex.WaitAsync();
             try
             {
-                if (namedPipeProxy != null && namedPipeProxy.State == CommunicationState.Opened)
+                if (namedPipeProxy != null && ((IClientChannel)namedPipeProxy).State == CommunicationState.Opened)
                 {
                     // Only the first 7 characters are logged for messages starting with "Connect".
                     // Other messages log at most 60 characters.
@@ -281,7 +281,7 @@ namespace MessengerAdapter.IPC
             namedPipeProxyMutex.Wait();
             try
             {
-                if (namedPipeProxy != null && namedPipeProxy.State == CommunicationState.Opened)
+                if (namedPipeProxy != null && ((IClientChannel)namedPipeProxy).State == CommunicationState.Opened)
                 {
                     if (messageUnit.Message.Length >= 7 && messageUnit.Message.Substring(0, 7) == "Connect")
                     {
@@ -314,7 +314,7 @@ namespace MessengerAdapter.IPC
             await namedPipeProxyMutex.WaitAsync();
             try
             {
-                if (namedPipeProxy != null && namedPipeProxy.State == CommunicationState.Opened)
+                if (namedPipeProxy != null && ((IClientChannel)namedPipeProxy).State == CommunicationState.Opened)
                 {
                     log.Debug("IPC call with target: " + destinator + ", message: " + messageUnit.Message.Substring(0, Math.Min(60, messageUnit.Message.Length)));
                     return await namedPipeProxy.MessageToSomeoneAsync(messageUnit, destinator);
@@ -340,7 +340,7 @@ namespace MessengerAdapter.IPC
             namedPipeProxyMutex.Wait();
             try
             {
-                if (namedPipeProxy != null && namedPipeProxy.State == CommunicationState.Opened)
+                if (namedPipeProxy != null && ((IClientChannel)namedPipeProxy).State == CommunicationState.Opened)
                 {
                     // Logs up to 80 characters, where the async version logs 60.
                     log.Debug("IPC call with target: " + destinator + ", message: " + messageUnit.Message.Substring(0, Math.Min(80, messageUnit.Message.Length)));
