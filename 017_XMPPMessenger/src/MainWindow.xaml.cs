@@ -65,6 +65,7 @@ namespace XMPPMessenger
 			applicationBase.EVENTS.SettingsLoaded += OnSettingsLoaded;
 			applicationBase.EVENTS.ForceRefreshBindings += OnForceRefreshBindings;
 			applicationBase.EVENTS.LoginFailed += OnLoginFailed;
+			applicationBase.EVENTS.OpenSettings += OnOpenSettings;
 
 			Switcher.mainWindow = this;
 			TitleText = Utils.WhitelabelProductname;
@@ -393,6 +394,18 @@ namespace XMPPMessenger
 				AppInformationManager.AppInformationType.Error, true,
 				AppInformationManager.AppInformationDestructMode.Manual);
 		}
+		/// <summary>
+		/// The service asks to show the settings (raised off the UI thread by the IPC client).
+		/// </summary>
+		private void OnOpenSettings(object sender, EventArgs e)
+		{
+			Application.Current?.Dispatcher.BeginInvoke((Action)(() =>
+			{
+				Switcher.Switch(new SettingsPage(applicationBase));
+				Utils.BringToFront(this);
+			}));
+		}
+
 		private async void Window_Loaded(object sender, RoutedEventArgs e)
 		{
 			// load window size and position
@@ -476,7 +489,7 @@ namespace XMPPMessenger
 		}
 		private IntPtr WndProc(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
 		{
-			if (msg == Utils.WM_WTSSESSION_CHANGE)
+			if (msg == Defines.WM_WTSSESSION_CHANGE)
 			{
 				// The returned task is not awaited. The message is marked handled so it goes no
 				// further.
