@@ -64,6 +64,12 @@ namespace SoftphoneHost
             adapter.UpdateAdressat(call);
             adapter.UpdateCallState(callId, 5);
 
+            // DATEV clicks finished calls (by the softphone's history id) before the softphone has
+            // sent its history: they wait for it.
+            adapter.DatevKlick(new TfOLECallData { DatevCallID = "", AdressatenId = "ts-2", CallState = 5 });
+            adapter.DatevKlick(new TfOLECallData { DatevCallID = "", AdressatenId = "ts-9", CallState = 5 });
+            Console.WriteLine("clicks before the history: held back");
+
             call.End = DateTime.Now.AddSeconds(95).ToString("s");
             call.CallState = 5;
             adapter.UpdateCallHistory(call);
