@@ -4,13 +4,14 @@ using System.IO;
 using Microsoft.Win32;
 using XMPPMessenger.Business.Audio;
 using XMPPMessenger.Model;
+using XMPPMessenger.Model.DTO;
 using XMPPMessenger.Tools;
 using XMPPMessenger.Tools.Audio;
 using Xunit;
 
 namespace Tests
 {
-    /// <summary>The messenger's WPF-free logic: the settings store, the chat text split and voice messages.</summary>
+    /// <summary>The messenger's WPF-free logic: the settings store, the chat store, the chat text split and voice messages.</summary>
     public class XMPPMessengerTests
     {
         [Fact]
@@ -47,6 +48,29 @@ namespace Tests
             Assert.Equal("", settings.GetStringValue(typeof(SettingNotifySoundFile)));
             Assert.Null(settings.GetIntValue(typeof(SettingWindowLeft)));
             Assert.Throws<ArgumentException>(() => settings.GetIntValue(typeof(string)));
+        }
+
+        [Fact]
+        public void ChatComesBackFromTheServiceStoreWithItsMessages()
+        {
+            var chat = new Chat { otherParty = new TeamSIPHelper.Jid("bob@example.org/pc") };
+            var text = new TextMessage { MessageId = "1", Text = "Hallo", Direction = TeamSIPHelper.CommonDefines.Direction.Outgoing, SentTime = DateTime.Now };
+            text.SetReceipt(true, DateTime.Now);
+            chat.messages.Add(text);
+            chat.messages.Add(new SubscriptionRequestMessage { MessageId = "2", Text = "add me" });
+            chat.messages.Add(new FileMessage { MessageId = "3", Filename = "a.pdf", Filesize = 42, Type = TeamSIPHelper.CommonDefines.MessageType.File });
+
+            // As JsonIpcInterface stores and loads it.
+            string json = Newtonsoft.Json.JsonConvert.SerializeObject(new ChatStore(chat, false));
+            var loaded = new Chat(Newtonsoft.Json.JsonConvert.DeserializeObject<ChatStore>(json));
+
+            Assert.Equal("bob@example.org", loaded.otherParty.Bare);
+            Assert.Equal("Hallo", Assert.IsType<TextMessage>(loaded.messages[0]).Text);
+            Assert.Equal(Message.SentStateType.Read, loaded.messages[0].SendState);
+            Assert.IsType<SubscriptionRequestMessage>(loaded.messages[1]);
+            Assert.Equal(42, Assert.IsType<FileMessage>(loaded.messages[2]).Filesize);
+            Assert.True(loaded.SetDisplayed(true));
+            Assert.Empty(new ChatStore(chat, true).Messages);
         }
 
         [Fact]

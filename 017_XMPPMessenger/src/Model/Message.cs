@@ -120,11 +120,11 @@ namespace XMPPMessenger.Model
 
         public string Subject { get; set; }
 
-        private System.Windows.UIElement formattedTextControl;
+        private object formattedTextControl;
         /// <summary>
         /// The text as the chat view formats it (links, numbers), shown by the timeline template.
         /// </summary>
-        public System.Windows.UIElement FormattedTextControl
+        public object FormattedTextControl
         {
             get => formattedTextControl;
             set
