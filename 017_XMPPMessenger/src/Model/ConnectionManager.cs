@@ -101,7 +101,7 @@ namespace XMPPMessenger.Model
         {
             log.Error("XMPP connection failed: " + e.Reason);
             applicationBase.AppData.XmppConnected = false;
-            applicationBase.EVENTS.RaiseXmppDisconnected(new XmppDisconnectedEventArgs { Reason = e.Reason, ReasonCode = CommonDefines.DISCONNECTED_UNEXPECTED });
+            applicationBase.EVENTS.RaiseXmppDisconnected(new XmppDisconnectedEventArgs { Reason = e.Reason, ReasonCode = CommonDefines.DISCONNECTED });
         }
     }
 }
