@@ -53,6 +53,15 @@ namespace XMPPMessenger.Model
                 return;
             }
 
+            // The tokens of the session are kept for the next start (LoginProfile).
+            var loginProfile = LoginProfile.GetCurrentLoginProfile();
+            if (loginProfile != null && args != null && args.Length >= 2 && !string.IsNullOrEmpty(args[0]))
+            {
+                loginProfile.AccessToken = args[0];
+                loginProfile.RefreshToken = args[1];
+                loginProfile.Save();
+            }
+
             applicationBase.EVENTS.RaiseWebserviceConnected(EventArgs.Empty);
 
             var webservice = ((App)System.Windows.Application.Current).Container.GetInstance<IWebservice>();
