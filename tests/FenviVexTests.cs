@@ -2,7 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.InteropServices;
+using System.Diagnostics;
+using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using FenviVex;
@@ -93,23 +94,22 @@ namespace Tests
             Assert.DoesNotContain("040 111", menu);
         }
 
-        [DllImport("oleaut32.dll")]
-        static extern uint RegisterActiveObject([MarshalAs(UnmanagedType.IUnknown)] object punk, ref Guid rclsid, uint dwFlags, out uint pdwRegister);
-
-        // A softphone registered in the running object table when the add-in starts: its events
-        // reach the ribbon.
+        // The softphone's events reach the ribbon: OutlookHost registers a phone in the running
+        // object table, in a process of its own (Mono aborts when an AppDomain that handed native
+        // code a managed object is unloaded).
         [Fact]
         public void PhoneEventsReachTheRibbon()
         {
-            var phone = new TeamSIP2go.Application();
-            Guid clsid = Guid.NewGuid();
-            Registry.ClassesRoot.CreateSubKey(@"TeamSIP2go.Application\CLSID").SetValue("", clsid.ToString("B"));
-            RegisterActiveObject(phone, ref clsid, 0, out uint registration);
-            var started = (TfRibbon)new TfAddIn().Load(outlook);
-            phone.ReceiveCall("Anna Meier", "030 1234567");
-            phone.InstantMessaging.State = TeamSIP2go.IMStatus.tcAway;
-            Assert.Equal("Anna Meier (030 1234567)", started.GetLabel(new RibbonControl { Id = "labelInfo" }));
-            Assert.True(started.GetPresencePressed(new RibbonControl { Tag = "tcAway" }));
+            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "OutlookHost.exe") + "\" options=close")
+                { UseShellExecute = false, RedirectStandardOutput = true, StandardOutputEncoding = Encoding.UTF8 };
+            start.EnvironmentVariables["HOME"] = Path.Combine(Path.GetTempPath(), "ol-" + Guid.NewGuid().ToString("N"));
+            start.EnvironmentVariables["LANG"] = "C.UTF-8";
+            using (Process host = Process.Start(start))
+            {
+                string output = host.StandardOutput.ReadToEnd();
+                host.WaitForExit();
+                Assert.Contains("status: Bereit | caller: Anna Meier (030 1234567) | Leitung 1: Klingelt Anna Meier | Nicht stören pressed: True", output);
+            }
         }
 
         [Fact]

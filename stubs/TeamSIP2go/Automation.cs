@@ -6,6 +6,16 @@ using System.Collections.Generic;
 
 namespace TeamSIP2go
 {
+    /// <summary>
+    /// The softphone's type library's enum; 012 builds its embedded copy ([TypeIdentifier]).
+    /// </summary>
+    public enum CallDirection
+    {
+        tcUnknown = -1,
+        tcOut = 0,
+        tcIn = 1
+    }
+
     public enum IMStatus
     {
         tcUnavailable = 0,
