@@ -64,7 +64,7 @@ namespace FenviVex
 				contactPopup.Caption = name;
 				foreach (KeyValuePair<string, string> number in this.m_EmailContactNumbers[name])
 				{
-					this.AddButton(contactPopup.Controls, number.Value, null, this.buttonNumberDial_Click).Tag = number.Key;
+					this.AddButton(contactPopup.Controls, number.Value, null, this.OnContextMenuClick).Tag = number.Key;
 				}
 			}
 			popup.Enabled = this.Common.m_MailItemSelected && this.m_EmailContactIndex.Count > 0;

@@ -114,6 +114,10 @@ namespace OutlookHost
                     Console.WriteLine("  " + bar.Name + ":");
                     PrintControls(bar.Controls, "    ");
                 }
+                var dial = (CommandBarPopup)outlook.ActiveExplorer().CommandBars.FindControl(MsoControlType.msoControlPopup, null, "EmailPopupTag", null);
+                CommandBarButton number = dial.Controls.Cast<CommandBarPopup>().SelectMany(c => c.Controls.OfType<CommandBarButton>()).FirstOrDefault();
+                number?.Execute();
+                Console.WriteLine("click \"" + number?.Caption + "\": the phone's calls: " + string.Join(", ", phone.Lines.Values) + " (none added: Marshal.GetActiveObject throws here)");
                 addIn.Unload();
                 Console.WriteLine("add-in shut down");
                 return 0;
