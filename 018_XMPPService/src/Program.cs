@@ -31,9 +31,9 @@ namespace XMPPService
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
 
-            bool mono = Type.GetType("Mono.Runtime") != null;
-            ServiceHost host = new ServiceHost(mono ? typeof(MonoNamedPipeBindingService) : typeof(NamedPipeBindingService));
-            host.AddServiceEndpoint(mono ? typeof(IMonoNamedPipeBindingService) : typeof(INamedPipeBindingService), new NetTcpBinding(SecurityMode.None), string.Format("net.tcp://127.0.0.1:{0}/XMPPService/NamedPipeBindingService", port));
+            ServiceHost host = new ServiceHost(typeof(NamedPipeBindingService));
+            host.AddServiceEndpoint(typeof(INamedPipeBindingService), new NetTcpBinding(SecurityMode.None), string.Format("net.tcp://127.0.0.1:{0}/XMPPService/NamedPipeBindingService", port))
+                .Behaviors.Add(new MonoTaskBehavior());
             host.Open();
             log.Info("XMPPService listens on port " + port);
             RegistryUtils.SetRegistryValue("Software\\Quarolin\\TeamSIP 2go\\", "XmppServicePort", port);

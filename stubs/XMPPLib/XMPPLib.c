@@ -50,7 +50,7 @@ static entry *roster, *presence, *chats, *messages;
 enum { SUB_TO = 1, SUB_FROM = 2 };
 
 static wc *server, *username, *password, *jid, *deviceName, *hardwareId, *workingFolder, *storeUser;
-static int connected, ownState, autoState, phoneState, counter;
+static int connected, ownState, autoState, phoneState, counter, cryptoRemoved;
 static wc *ownMessage, *autoMessage;
 static int64_t autoUntil, phoneUntil;
 static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
@@ -167,6 +167,7 @@ void Init(const wc *srv, const wc *user, const wc *pwd, int port, const wc *devi
     pthread_mutex_lock(&lock);
     wset(&server, srv); wset(&username, user); wset(&password, pwd);
     wset(&deviceName, device); wset(&hardwareId, hardware); wset(&workingFolder, folder);
+    cryptoRemoved = 0;
     buf b = {0}; putws(&b, user); puta(&b, "@"); putws(&b, srv);
     free(jid); jid = b.p;
     pthread_mutex_unlock(&lock);
@@ -324,9 +325,10 @@ void UpdateMessage(const wc *chatName, const wc *value)
 
 void DeleteMessage(const wc *chatName, const wc *messageId) { pthread_mutex_lock(&lock); removeEntry(&messages, chatName, messageId); pthread_mutex_unlock(&lock); }
 
-char HasCryptoContext(const wc *user) { pthread_mutex_lock(&lock); char r = find(roster, user, NULL) != NULL; pthread_mutex_unlock(&lock); return r; }
+/* a contact of the roster has one, until RemoveCryptoContext (a new Init makes new ones) */
+char HasCryptoContext(const wc *user) { pthread_mutex_lock(&lock); char r = !cryptoRemoved && find(roster, user, NULL) != NULL; pthread_mutex_unlock(&lock); return r; }
 
-void RemoveCryptoContext(void) { logLine("crypto context removed"); }
+void RemoveCryptoContext(void) { cryptoRemoved = 1; logLine("crypto context removed"); }
 
 /* ********* roster ********* */
 void AddToRoster(const wc *user, const wc *name)

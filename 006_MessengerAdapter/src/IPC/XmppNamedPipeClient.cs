@@ -184,8 +184,7 @@ namespace MessengerAdapter.IPC
             {
                 if (namedPipeProxy != null && ((IClientChannel)namedPipeProxy).State == CommunicationState.Opened)
                 {
-                    // The service is told the client's name before the channel closes, and the
-                    // close waits up to 5 seconds.
+                    // The service is told the client's name before the channel closes.
                     namedPipeProxy.Disconnect("Phone");
                     ((IClientChannel)namedPipeProxy).Abort();   // Close() hangs under Mono
                     if (timer != null)

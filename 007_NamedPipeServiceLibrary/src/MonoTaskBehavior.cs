@@ -9,21 +9,23 @@ using System.Xml;
 namespace NamedPipeServiceLibrary
 {
     /// <summary>
-    /// Mono's WCF client reads the reply of a Task-returning operation as if the Task were the
-    /// data. Under Mono this endpoint behavior (configured as a behavior extension on the clients'
-    /// endpoint) reads the string reply of MessageAsync and MessageToSomeoneAsync and hands it
-    /// back as a finished task; elsewhere it does nothing.
+    /// Mono's WCF doesn't know Task-returning operations: the service answers without waiting for
+    /// the task, and the client reads the reply as if the Task were the data. Under Mono this
+    /// endpoint behavior (added by the service to its endpoint, configured as a behavior extension
+    /// on the clients' endpoint) lets the service answer MessageAsync and MessageToSomeoneAsync
+    /// with the task's string once it is done, and the client hand that string back as a finished
+    /// task; elsewhere it does nothing.
     /// </summary>
-    public class MonoClientBehavior : BehaviorExtensionElement, IEndpointBehavior
+    public class MonoTaskBehavior : BehaviorExtensionElement, IEndpointBehavior
     {
         public override Type BehaviorType
         {
-            get { return typeof(MonoClientBehavior); }
+            get { return typeof(MonoTaskBehavior); }
         }
 
         protected override object CreateBehavior()
         {
-            return new MonoClientBehavior();
+            return new MonoTaskBehavior();
         }
 
         public void ApplyClientBehavior(ServiceEndpoint endpoint, ClientRuntime clientRuntime)
@@ -43,10 +45,52 @@ namespace NamedPipeServiceLibrary
 
         public void ApplyDispatchBehavior(ServiceEndpoint endpoint, EndpointDispatcher endpointDispatcher)
         {
+            if (Type.GetType("Mono.Runtime") == null)
+                return;
+            foreach (DispatchOperation operation in endpointDispatcher.DispatchRuntime.Operations)
+            {
+                if (operation.Name.EndsWith("Async"))
+                    operation.Invoker = new TaskResultInvoker(operation.Invoker);
+            }
         }
 
         public void Validate(ServiceEndpoint endpoint)
         {
+        }
+
+        private class TaskResultInvoker : IOperationInvoker
+        {
+            private readonly IOperationInvoker invoker;
+
+            public TaskResultInvoker(IOperationInvoker invoker)
+            {
+                this.invoker = invoker;
+            }
+
+            public bool IsSynchronous
+            {
+                get { return true; }
+            }
+
+            public object[] AllocateInputs()
+            {
+                return invoker.AllocateInputs();
+            }
+
+            public object Invoke(object instance, object[] inputs, out object[] outputs)
+            {
+                return ((Task<string>)invoker.Invoke(instance, inputs, out outputs)).GetAwaiter().GetResult();
+            }
+
+            public IAsyncResult InvokeBegin(object instance, object[] inputs, AsyncCallback callback, object state)
+            {
+                throw new NotSupportedException();
+            }
+
+            public object InvokeEnd(object instance, out object[] outputs, IAsyncResult result)
+            {
+                throw new NotSupportedException();
+            }
         }
 
         private class TaskReplyFormatter : IClientMessageFormatter
