@@ -25,8 +25,6 @@ namespace XMPPMessenger.ViewModel
 
         public CollectionView Verlauf => verlauf;
 
-        public Skin Skin => applicationBase.SKIN;
-
         /// <summary>
         /// Like the timeline's filter, the choice is kept in AppData and the list refiltered at
         /// once.

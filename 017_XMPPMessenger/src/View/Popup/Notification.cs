@@ -15,7 +15,7 @@ namespace XMPPMessenger.View.Popup
 
         /// <summary>
         /// Safe to call from any thread: the work is queued to the UI thread. The notifier window
-        /// is created on first use.
+        /// is the one ApplicationBase.WindowLoaded created.
         /// </summary>
         public static void NotifyIfInactive(OnNotificationClickDelegate clickHandler, string otherParty, string text, ApplicationBase applicationBase)
         {
@@ -25,9 +25,7 @@ namespace XMPPMessenger.View.Popup
                 if (mainWindow != null && mainWindow.IsActive)
                     return;
 
-                if (applicationBase.NOTIFIER == null)
-                    applicationBase.NOTIFIER = new NotifierWindow(applicationBase);
-                applicationBase.NOTIFIER.AddNotification(new NotificationInfo(clickHandler, otherParty, text, false));
+                applicationBase.NOTIFIER?.AddNotification(new NotificationInfo(clickHandler, otherParty, text, false));
 
                 if (applicationBase.Settings.GetBoolValue(typeof(SettingPlayNotifySound)) ?? false)
                     AudioTools.PlayWavAsync(applicationBase.Settings.GetStringValue(typeof(SettingNotifySoundFile)));

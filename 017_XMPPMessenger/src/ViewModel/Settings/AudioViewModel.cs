@@ -7,11 +7,9 @@ namespace XMPPMessenger.ViewModel.Settings
     /// </summary>
     public class AudioViewModel
     {
-        private ApplicationBase applicationBase;
 
         public AudioViewModel(ApplicationBase applicationBase)
         {
-            this.applicationBase = applicationBase;
             AlwaysAcceptVoicemails = applicationBase.Settings.GetSetting(typeof(SettingAlwaysAcceptVoicemails));
         }
 

@@ -8,11 +8,9 @@ namespace XMPPMessenger.ViewModel.Settings
     /// </summary>
     public class CommonViewModel
     {
-        private ApplicationBase applicationBase;
 
         public CommonViewModel(ApplicationBase applicationBase)
         {
-            this.applicationBase = applicationBase;
             SaveWindowPositionAndSize = applicationBase.Settings.GetSetting(typeof(SettingSaveWindowPositionAndSize));
             MinimizeInsteadOfClose = applicationBase.Settings.GetSetting(typeof(SettingMinimizeInsteadOfClose));
             DisplayButtonVerlauf = applicationBase.Settings.GetSetting(typeof(SettingDisplayButtonVerlauf));

@@ -10,12 +10,10 @@ namespace XMPPMessenger.ViewModel.Settings
     /// </summary>
     public class InfoViewModel : INotifyPropertyChanged
     {
-        private ApplicationBase applicationBase;
         private Visibility developerOptionsVisibility = Visibility.Collapsed;
 
         public InfoViewModel(ApplicationBase applicationBase)
         {
-            this.applicationBase = applicationBase;
             LogChatLib = applicationBase.Settings.GetSetting(typeof(SettingLogChatLib));
         }
 
