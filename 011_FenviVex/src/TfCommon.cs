@@ -122,7 +122,7 @@ namespace FenviVex {
 
         /// <summary>
         /// Searches every contact folder and merges the numbers, keyed by number with a "Type:
-        /// number" label as value; the same number found twice throws from Add and ends the search.
+        /// number" label as value; a number found twice (in two fields or folders) keeps the first.
         /// </summary>
         private Dictionary<string, string> GetTelephoneNumbers4EmailContact(string name, string email)
         {
@@ -171,7 +171,6 @@ namespace FenviVex {
                     foreach (KeyValuePair<string, string> telephone in TfUtils.GetContactTelephoneNumbers(item))
                     {
                         string key = telephone.Key + ": " + telephone.Value;
-                        // A number found twice (in two fields or folders) keeps its first type.
                         if (!ContactNumbers.ContainsKey(telephone.Value))
                         {
                             ContactNumbers.Add(telephone.Value, key);

@@ -115,9 +115,7 @@ namespace Microsoft.Office.Core
         public abstract MsoControlType Type { get; }
         public string Caption { get; set; }
         public string Tag { get; set; }
-        public bool Visible { get; set; } = true;
         public bool Enabled { get; set; } = true;
-        public bool BeginGroup { get; set; }
 
         public void Delete(object Temporary = null) => Parent.Remove(this);
     }
