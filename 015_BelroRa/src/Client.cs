@@ -97,7 +97,7 @@ namespace BelroRa
         }
 
         /// <summary>
-        /// Any status but 200 and 204 throws a SwaggerException with the status and the body.
+        /// Any status but 200 and 204 throws a SwaggerException with the status.
         /// </summary>
         private async Task<T> SendAsync<T>(HttpMethod method, string path, object body)
         {
@@ -112,8 +112,7 @@ namespace BelroRa
                     int status = (int)response.StatusCode;
                     if (status != 200 && status != 204)
                     {
-                        string text = response.Content == null ? null : await response.Content.ReadAsStringAsync().ConfigureAwait(false);
-                        throw new SwaggerException("The HTTP status code of the response was not expected (" + status + ").", status, text, null);
+                        throw new SwaggerException("The HTTP status code of the response was not expected (" + status + ").", status);
                     }
                     if (typeof(T) == typeof(byte[]))
                     {
@@ -131,13 +130,10 @@ namespace BelroRa
     {
         public int StatusCode { get; private set; }
 
-        public string Response { get; private set; }
-
-        public SwaggerException(string message, int statusCode, string response, Exception innerException)
-            : base(message, innerException)
+        public SwaggerException(string message, int statusCode)
+            : base(message)
         {
             StatusCode = statusCode;
-            Response = response;
         }
     }
 }
