@@ -88,16 +88,6 @@ namespace TeamSIP2go
             (registered ? UserRegistered : UserUnregistered)?.Invoke(username);
         }
 
-        public void EditSpeedDials()
-        {
-            SpeedDialEdited?.Invoke();
-        }
-
-        public void SetPhoneState(string number, PhoneStatus status)
-        {
-            PhoneStateChange?.Invoke(number, status);
-        }
-
         internal void RaiseIMStateChange(IMStatus status)
         {
             IMStateChange?.Invoke(status);

@@ -64,32 +64,17 @@ namespace TeamSIP2go
         public IMStatus State
         {
             get { return state; }
-            set { SetState(value, StateText, 0); }
+            set { SetState(value, "", 0); }
         }
-
-        public string StateText { get; private set; } = "";
-
-        /// <summary>
-        /// Milliseconds since 1970-01-01 UTC until which the state holds; 0 for no end.
-        /// </summary>
-        public long StateValidUntil { get; private set; }
-
-        /// <summary>
-        /// The chats opened, as "address name".
-        /// </summary>
-        public List<string> Chats { get; } = new List<string>();
 
         public void SetState(IMStatus state, string text, long validUntil)
         {
             this.state = state;
-            StateText = text;
-            StateValidUntil = validUntil;
             application?.RaiseIMStateChange(state);
         }
 
         public void OpenChatWindow(string address, string name)
         {
-            Chats.Add(address + " " + name);
         }
     }
 
