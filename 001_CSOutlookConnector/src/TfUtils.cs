@@ -124,23 +124,11 @@ namespace CSOutlookConnector
         }
 
         /// <summary>
-        /// Returns the softphone's registry setting for a key, or an empty string.
+        /// Returns the softphone's registry setting for a key (002's reading of it).
         /// </summary>
         public static string GetSetting(string key)
         {
-            string registryKey = @"Software\Quarolin\TeamSIP 2go";
-            try
-            {
-                using (RegistryKey setting = Registry.CurrentUser.OpenSubKey(registryKey))
-                {
-                    return (string)setting.GetValue(key, string.Empty);
-                }
-            }
-            catch (System.Exception exp)
-            {
-                log.Error("Unable to read registry value: " + registryKey + @"\" + key, exp);
-                return string.Empty;
-            }
+            return EWSConnector.TfUtils.GetSetting(key);
         }
     }
 }

@@ -12,7 +12,6 @@ namespace Microsoft.Office.Interop.Outlook
     public interface Application
     {
         NameSpace Session { get; }
-        NameSpace GetNamespace(string Type);
         void Quit();
         Explorer ActiveExplorer();
         string Version { get; }
@@ -51,11 +50,6 @@ namespace Microsoft.Office.Interop.Outlook
         public NameSpace Session
         {
             get { return session ?? (session = new NameSpace(Environment.GetEnvironmentVariable("OUTLOOK_STANDIN_DATA"))); }
-        }
-
-        public NameSpace GetNamespace(string Type)
-        {
-            return Session;
         }
 
         /// <summary>

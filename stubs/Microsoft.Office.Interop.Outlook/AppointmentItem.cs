@@ -7,17 +7,13 @@ namespace Microsoft.Office.Interop.Outlook
     public enum OlBusyStatus
     {
         olFree = 0,
-        olTentative = 1,
         olBusy = 2,
-        olOutOfOffice = 3,
     }
 
     public enum OlSensitivity
     {
         olNormal = 0,
-        olPersonal = 1,
         olPrivate = 2,
-        olConfidential = 3,
     }
 
     public class AppointmentItem

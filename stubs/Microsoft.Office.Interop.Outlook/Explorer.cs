@@ -1,5 +1,5 @@
 // Stands in for Outlook's main window (Microsoft.Office.Interop.Outlook): the selection, which the
-// host changes with AddToSelection/ClearSelection, the command bars, and the navigation pane,
+// host changes with AddToSelection, the command bars, and the navigation pane,
 // whose contacts and calendar modules hold one group per store listing that store's folders of
 // contacts or appointments.
 using System.Collections;
@@ -32,12 +32,6 @@ namespace Microsoft.Office.Interop.Outlook
         public void AddToSelection(object Item)
         {
             Selection.items.Add(Item);
-            SelectionChange?.Invoke();
-        }
-
-        public void ClearSelection()
-        {
-            Selection.items.Clear();
             SelectionChange?.Invoke();
         }
     }

@@ -1,6 +1,6 @@
 // Stands in for Outlook's item filters (Items.Restrict/Find): parses a Jet filter
 // ("[LastName] >= 'Mei' AND [LastName] <= 'Meizzz'") or a DASL filter ("@SQL=\"...proptag/0x3a08001f\"
-// LIKE '%123%'") with AND, OR, NOT and parentheses, and tests an item's properties against it;
+// LIKE '%123%'") with AND, OR and parentheses, and tests an item's properties against it;
 // text compares without case, an unset property matches nothing.
 using System;
 using System.Collections.Generic;
@@ -27,7 +27,7 @@ namespace Microsoft.Office.Interop.Outlook
         private Filter(string filter)
         {
             if (filter.StartsWith("@SQL=")) filter = filter.Substring(5);
-            tokens = Regex.Matches(filter, @"'(?:[^']|'')*'|""[^""]*""|\[[^\]]*\]|<=|>=|<>|[=<>()]|\w+").Cast<Match>().Select(m => m.Value).ToList();
+            tokens = Regex.Matches(filter, @"'(?:[^']|'')*'|""[^""]*""|\[[^\]]*\]|<=|>=|[=()]|\w+").Cast<Match>().Select(m => m.Value).ToList();
         }
 
         public static Func<object, bool> Parse(string filter)
@@ -53,14 +53,13 @@ namespace Microsoft.Office.Interop.Outlook
 
         private Func<object, bool> And()
         {
-            Func<object, bool> left = Not();
-            while (Next("AND")) { Func<object, bool> a = left, b = Not(); left = x => a(x) && b(x); }
+            Func<object, bool> left = Term();
+            while (Next("AND")) { Func<object, bool> a = left, b = Term(); left = x => a(x) && b(x); }
             return left;
         }
 
-        private Func<object, bool> Not()
+        private Func<object, bool> Term()
         {
-            if (Next("NOT")) { Func<object, bool> f = Not(); return x => !f(x); }
             if (Next("(")) { Func<object, bool> f = Or(); if (!Next(")")) throw new ArgumentException("Missing )"); return f; }
             return Comparison();
         }
@@ -83,10 +82,7 @@ namespace Microsoft.Office.Interop.Outlook
                 {
                     case "LIKE": return like.IsMatch(actual);
                     case "=": return c == 0;
-                    case "<>": return c != 0;
-                    case "<": return c < 0;
                     case "<=": return c <= 0;
-                    case ">": return c > 0;
                     case ">=": return c >= 0;
                     default: throw new ArgumentException("Unknown operator " + op);
                 }

@@ -46,41 +46,5 @@ namespace CSOutlookConnector.Properties {
                 resourceCulture = value;
             }
         }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to Abbrechen.
-        /// </summary>
-        public static string Common_ButtonCancel {
-            get {
-                return ResourceManager.GetString("Common_ButtonCancel", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to OK.
-        /// </summary>
-        public static string Common_ButtonOK {
-            get {
-                return ResourceManager.GetString("Common_ButtonOK", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to Kontakte-Ordner, die das Telefonbuch zeigt:.
-        /// </summary>
-        public static string Options_ContactFolderLabel {
-            get {
-                return ResourceManager.GetString("Options_ContactFolderLabel", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to Einstellungen Outlook-Telefonbuch.
-        /// </summary>
-        public static string Options_Title {
-            get {
-                return ResourceManager.GetString("Options_Title", resourceCulture);
-            }
-        }
     }
 }
