@@ -13,10 +13,5 @@ namespace XMPPMessenger
         {
             mainWindow.Navigate(newPage);
         }
-
-        public static void Switch(UserControl newPage, object state)
-        {
-            mainWindow.Navigate(newPage, state);
-        }
     }
 }

@@ -39,7 +39,6 @@ namespace XMPPMessenger.Model
         /// Screen lock auto-away; registered for the main window when it is shown.
         /// </summary>
         public WTSSessionHandler WTSSessionHandler { get; private set; }
-        public IdleAutoAwayHandler IdleAutoAwayHandler { get; private set; }
         /// <summary>
         /// The notification popup (View.Popup.Notification adds to it).
         /// </summary>
@@ -78,13 +77,12 @@ namespace XMPPMessenger.Model
         }
 
         /// <summary>
-        /// Runs after the settings are initialised: the local database schema, the skin named in
-        /// the registry and the audio devices.
+        /// Runs after the settings are initialised: the skin named in the registry and the audio
+        /// devices (the local database schema is checked once the user is known, in
+        /// Utils.CreateWorkingFoldersAndOtherTasks).
         /// </summary>
         public void DoPostInitializationTasks()
         {
-            SQLite.SettingsDatabaseManager.CheckDatabaseVersion();
-
             string skinName = RegistryUtils.GetRegistrySetting(CommonDefines.REG_PATH_TELEPHONYCLIENT, CommonDefines.REG_KEY_SKIN_NAME);
             SkinManager.LoadSkin(string.IsNullOrWhiteSpace(skinName) ? SkinManager.DefaultSkin : skinName, this);
 
@@ -101,11 +99,10 @@ namespace XMPPMessenger.Model
         /// <summary>
         /// The main window is shown: the own status is set as the start settings say.
         /// </summary>
-        public async void WindowLoaded()
+        public void WindowLoaded()
         {
             WTSSessionHandler = new WTSSessionHandler(this, Application.Current.MainWindow);
             NOTIFIER = new View.NotifierWindow(this);
-            IdleAutoAwayHandler = new IdleAutoAwayHandler(this);
 
             if (Settings.GetBoolValue(typeof(SettingStatusOnStart)) == true)
             {

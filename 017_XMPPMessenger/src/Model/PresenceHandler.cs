@@ -71,7 +71,7 @@ namespace XMPPMessenger.Model
         {
             log.Debug("SetPEPStatusAsync   source: " + source.ToString() + "   state: " + Convert.ToString(state) + "   message: " + (message));
             // When there is no connection, the status is dropped without a retry and the caller
-            // gets no error.
+            // gets NotConnected, not an exception.
             try
             {
                 await applicationBase.XMPP.SetPEPStatusAsync(state, message, (int)source, validUntilTimestamp);

@@ -1,29 +1,13 @@
-using System;
 using System.Collections.Generic;
 using TeamSIPHelper;
 
 namespace XMPPMessenger.Model.DTO
 {
     /// <summary>
-    /// One message as the service stores it (the same fields as the service's MessageStore).
+    /// One message as the service stores it (the service's MessageStore), built from a message.
     /// </summary>
-    public class MessageStore
+    public class MessageStore : XMPPService.MessageStore
     {
-        public int Direction { get; set; }
-        public bool Displayed { get; set; }
-        public string Filename { get; set; }
-        public string FilenameOnDisk { get; set; }
-        public long Filesize { get; set; }
-        public string Subject { get; set; }
-        public string Text { get; set; }
-        public int Type { get; set; }
-        public DateTime SentTime { get; set; }
-        public string MessageId { get; set; }
-        public DateTime ReadTime { get; set; }
-        public DateTime DeliveryTime { get; set; }
-        public bool Secure { get; set; }
-        public bool Error { get; set; }
-
         public MessageStore()
         {
         }
