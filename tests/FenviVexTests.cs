@@ -72,10 +72,12 @@ namespace Tests
         }
 
         // Sender found by name (with one number in two fields), a recipient by address, the sender
-        // again among the recipients.
+        // again among the recipients; no folder checked in the options dialog ("") means the
+        // default contacts folder.
         [Fact]
         public void MailSenderAndRecipientNumbers()
         {
+            Registry.CurrentUser.CreateSubKey(AddinKey).SetValue("contactFolders", "");
             ContactItem anna = AddContact(kontakte, "Anna", "Meier", "anna@meier.de");
             (anna.BusinessTelephoneNumber, anna.PrimaryTelephoneNumber, anna.MobileTelephoneNumber) = ("030 1234567", "030 1234567", "0171 5550001");
             AddContact(kontakte, "Bernd", "Schulz", "bernd@bauhaus.de").MobileTelephoneNumber = "089 7654321";

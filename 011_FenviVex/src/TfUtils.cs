@@ -139,7 +139,7 @@ namespace FenviVex
             {
                 return;
             }
-            foreach (string entryId in valueRead.Split(','))
+            foreach (string entryId in valueRead.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 folders.Add(entryId);
             }

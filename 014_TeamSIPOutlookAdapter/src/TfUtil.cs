@@ -155,9 +155,8 @@ namespace TeamSIPOutlookAdapter
                 return;
             }
 
-            // Split keeps empty entries, so a trailing comma adds an empty ID, which no folder
-            // matches.
-            foreach (var entryId in valueRead.Split(','))
+            // Empty IDs are skipped, so "" (no calendar checked) leaves the list empty.
+            foreach (var entryId in valueRead.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 calendars.Add(entryId);
             }
