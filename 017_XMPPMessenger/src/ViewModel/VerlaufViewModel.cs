@@ -107,7 +107,7 @@ namespace XMPPMessenger.ViewModel
             ContactInfo contactInfo = contactManager != null ? await contactManager.FindContactAsync(name, number, jid) : null;
             return new VerlaufKontaktItem
             {
-                Jid = jid,
+                Jid = jid ?? contactInfo?.Jid,
                 Name = contactInfo?.Name ?? (string.IsNullOrWhiteSpace(name) ? number : name),
                 Timestamp = timestamp,
                 Direction = direction,
