@@ -6,6 +6,7 @@ using System.Linq;
 using System.ServiceModel;
 using System.Text.RegularExpressions;
 using System.Threading;
+using System.Threading.Tasks;
 using JsonIpc;
 using JsonIpc.Callbacks;
 using JsonIpc.PhoneMessages;
@@ -182,6 +183,27 @@ namespace Tests
                 Assert.Equal(string.Empty, phone.Proxy.MessageToSomeone(chat, "Messenger"));
                 Assert.Equal("hi", messenger.Next<JsonMessage_Chat>().Message);
                 Assert.Null(phone.Proxy.MessageToSomeone(chat, "Nobody"));
+            }
+        }
+
+        // The phone and the messenger connect at once, as both do when the service starts; each
+        // presence change of a burst is broadcast to both and reaches both.
+        [Fact]
+        public void BurstOfBroadcastsReachesTwoClientsConnectedAtOnce()
+        {
+            using (var service = new Service())
+            {
+                var connecting = new[] { "Phone", "Messenger" }.Select(name => Task.Run(() => service.Connect(name))).ToArray();
+                using (var phone = connecting[0].Result)
+                using (var messenger = connecting[1].Result)
+                {
+                    Login(messenger);
+                    var burst = Enumerable.Range(1, 30).Select(i => "burst-" + i).ToList();
+                    foreach (string text in burst)
+                        messenger.Send(new JsonMessage_SetPEPStatus { State = PresenceDefines.PEP_STATE_AWAY, Message = text, Source = (int)PresenceHelper.StateSource.Manually });
+                    foreach (var client in new[] { phone, messenger })
+                        Assert.Equal(burst.OrderBy(text => text), burst.Select(_ => client.Next<JsonMessage_OnPresenceNotification>().Message).OrderBy(text => text));
+                }
             }
         }
 

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Concurrent;
+using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Configuration;
 using System.ServiceModel.Description;
@@ -14,7 +16,8 @@ namespace NamedPipeServiceLibrary
     /// endpoint behavior (added by the service to its endpoint, configured as a behavior extension
     /// on the clients' endpoint) lets the service answer MessageAsync and MessageToSomeoneAsync
     /// with the task's string once it is done, and the client hand that string back as a finished
-    /// task; elsewhere it does nothing.
+    /// task; elsewhere it does nothing. On the service it also keeps the sessions' instances and the
+    /// formatters' caches safe when two clients connect at once, which Mono's don't lock.
     /// </summary>
     public class MonoTaskBehavior : BehaviorExtensionElement, IEndpointBehavior
     {
@@ -47,10 +50,12 @@ namespace NamedPipeServiceLibrary
         {
             if (Type.GetType("Mono.Runtime") == null)
                 return;
+            endpointDispatcher.DispatchRuntime.InstanceContextProvider = new SessionInstanceContextProvider();
             foreach (DispatchOperation operation in endpointDispatcher.DispatchRuntime.Operations)
             {
                 if (operation.Name.EndsWith("Async"))
                     operation.Invoker = new TaskResultInvoker(operation.Invoker);
+                operation.Formatter = new LockedFormatter(operation.Formatter);
             }
         }
 
@@ -90,6 +95,67 @@ namespace NamedPipeServiceLibrary
             public object InvokeEnd(object instance, out object[] outputs, IAsyncResult result)
             {
                 throw new NotSupportedException();
+            }
+        }
+
+        /// <summary>
+        /// One service instance per session, as Mono's own provider keeps them, but in a
+        /// dictionary that two clients connecting at once can't break.
+        /// </summary>
+        private class SessionInstanceContextProvider : IInstanceContextProvider
+        {
+            private readonly ConcurrentDictionary<string, InstanceContext> instances = new ConcurrentDictionary<string, InstanceContext>();
+
+            public InstanceContext GetExistingInstanceContext(Message message, IContextChannel channel)
+            {
+                InstanceContext instanceContext;
+                return instances.TryGetValue(channel.SessionId ?? string.Empty, out instanceContext) ? instanceContext : null;
+            }
+
+            public void InitializeInstanceContext(InstanceContext instanceContext, Message message, IContextChannel channel)
+            {
+                string sessionId = channel.SessionId ?? string.Empty;
+                instances[sessionId] = instanceContext;
+                channel.Closed += delegate
+                {
+                    instances.TryRemove(sessionId, out instanceContext);
+                    instanceContext.Close();
+                };
+            }
+
+            public bool IsIdle(InstanceContext instanceContext)
+            {
+                return false;
+            }
+
+            public void NotifyIdle(InstanceContextIdleCallback callback, InstanceContext instanceContext)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Mono's formatter fills its serializer cache without a lock, so two sessions' first
+        /// requests of one operation take turns; the reply is written out while it holds the lock.
+        /// </summary>
+        private class LockedFormatter : IDispatchMessageFormatter
+        {
+            private readonly IDispatchMessageFormatter formatter;
+
+            public LockedFormatter(IDispatchMessageFormatter formatter)
+            {
+                this.formatter = formatter;
+            }
+
+            public void DeserializeRequest(Message message, object[] parameters)
+            {
+                lock (formatter)
+                    formatter.DeserializeRequest(message, parameters);
+            }
+
+            public Message SerializeReply(MessageVersion messageVersion, object[] parameters, object result)
+            {
+                lock (formatter)
+                    return formatter.SerializeReply(messageVersion, parameters, result).CreateBufferedCopy(int.MaxValue).CreateMessage();
             }
         }
 

@@ -1,6 +1,7 @@
 using log4net;
 using NamedPipeServiceLibrary;
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
@@ -23,9 +24,15 @@ namespace XMPPService
 
         /// <summary>
         /// Maps each connected client's callback channel to the name it gave in Connect. Names are
-        /// kept unique by Connect; access is not locked even though calls run concurrently.
+        /// kept unique by Connect; a concurrent dictionary, as calls run concurrently.
         /// </summary>
-        static Dictionary<INamedPipeBindingCallbackService, string> clientCallBackService = new Dictionary<INamedPipeBindingCallbackService, string>(new CallbackSessionComparer());
+        static ConcurrentDictionary<INamedPipeBindingCallbackService, string> clientCallBackService = new ConcurrentDictionary<INamedPipeBindingCallbackService, string>(new CallbackSessionComparer());
+
+        /// <summary>
+        /// Callbacks are sent one at a time: Mono's net.tcp encoder is shared by all clients'
+        /// connections, and two sends at once corrupt each other.
+        /// </summary>
+        static readonly object sendLock = new object();
 
         /// <summary>
         /// Holds the callback of whichever client connected most recently.
@@ -78,7 +85,7 @@ namespace XMPPService
                     // First is safe here because the Contains check above guarantees a matching
                     // entry, unless another session removes it in between.
                     var target = clientCallBackService.Where(p => p.Value == someoneName).First();
-                    target.Key.Message(composite);
+                    lock (sendLock) target.Key.Message(composite);
                     var msg = "Relayed message to " + someoneName + " (" + (composite.Message.Length > 30 ? composite.Message.Substring(0, 30) + " ..." : composite.Message) + ")";
                     log.Info(msg);
                     JsonIpcHandler.Instance().writeEventLog(msg);
@@ -114,7 +121,7 @@ namespace XMPPService
                     // while the target client processes it.
                     await System.Threading.Tasks.Task.Run(new Action(delegate
                     {
-                        target.Key.Message(composite);
+                        lock (sendLock) target.Key.Message(composite);
                     }));
 
                     var msg = "Relayed message to " + someoneName + " (" + (composite.Message.Length > 30 ? composite.Message.Substring(0, 30) + " ..." : composite.Message) + ")";
@@ -131,9 +138,8 @@ namespace XMPPService
         }
 
         /// <summary>
-        /// Fire-and-forget broadcast: the lambda is async void, so this returns before any delivery
-        /// finishes. A client whose channel was aborted is unregistered, which may trigger the
-        /// last-client shutdown.
+        /// Sends to one client after the other and returns when all are sent. A client whose
+        /// channel was aborted is unregistered, which may trigger the last-client shutdown.
         /// </summary>
         public static void SendMessageToAll(string message)
         {
@@ -142,12 +148,9 @@ namespace XMPPService
             {
                 // The keys are copied first because failed sends remove entries from the
                 // dictionary while this loop is running.
-                clientCallBackService.Keys.ToList().ForEach(async delegate (INamedPipeBindingCallbackService callback) {
+                clientCallBackService.Keys.ToList().ForEach(delegate (INamedPipeBindingCallbackService callback) {
                     try {
-                        await System.Threading.Tasks.Task.Run(new Action(delegate
-                        {
-                            callback.Message(new CommunicationUnit { Message = message });
-                        }));
+                        lock (sendLock) callback.Message(new CommunicationUnit { Message = message });
                     } catch (CommunicationObjectAbortedException e)
                     {
                         log.Error("SendMessageToAll failed. Communication aborted.", e);
@@ -178,7 +181,7 @@ namespace XMPPService
             var callback = clientCallBackService.FirstOrDefault(x => x.Value == receiver).Key;
             if (callback != null)
             {
-                callback.Message(new CommunicationUnit { Message = message });
+                lock (sendLock) callback.Message(new CommunicationUnit { Message = message });
             }
         }
 
@@ -188,8 +191,8 @@ namespace XMPPService
             Callback = OperationContext.Current.GetCallbackChannel<INamedPipeBindingCallbackService>();
             // A reconnect under an existing name replaces the old channel, so each name maps to
             // exactly one callback.
-            if (clientCallBackService.Values.Contains(name)) clientCallBackService.Remove(clientCallBackService.Where(p => p.Value == name).Single().Key);
-            clientCallBackService.Add(Callback, name);
+            if (clientCallBackService.Values.Contains(name)) clientCallBackService.TryRemove(clientCallBackService.Where(p => p.Value == name).Single().Key, out _);
+            clientCallBackService.TryAdd(OperationContext.Current.GetCallbackChannel<INamedPipeBindingCallbackService>(), name);
         }
 
         public void Disconnect(string name)
@@ -218,7 +221,7 @@ namespace XMPPService
         /// </summary>
         private static void enumRemoveCallback(INamedPipeBindingCallbackService callback)
         {
-            clientCallBackService.Remove(callback);
+            clientCallBackService.TryRemove(callback, out _);
 
             if (clientCallBackService.Count == 0)
             {
