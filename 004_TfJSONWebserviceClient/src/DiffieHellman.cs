@@ -1,4 +1,5 @@
 using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Crypto.Agreement;
 using Org.BouncyCastle.Crypto.Generators;
 using Org.BouncyCastle.Crypto.Parameters;
 using Org.BouncyCastle.Security;
@@ -11,13 +12,8 @@ namespace TfJSONWebserviceClient
 
         public static DHParameters GenerateParameters()
         {
-            int length = 30;
-            int modulus_length = 512;
-
-            DHParametersGenerator generator = new DHParametersGenerator();
-            generator.Init(modulus_length, length, new SecureRandom());
-
-            return generator.GenerateParameters();
+            // A new 2048-bit group takes minutes to generate, so the standard one of RFC 7919 is used.
+            return DHStandardGroups.rfc7919_ffdhe2048;
         }
 
         public static AsymmetricCipherKeyPair GenerateKeys(DHParameters parameters)
