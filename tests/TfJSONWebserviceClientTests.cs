@@ -139,9 +139,10 @@ namespace Tests
         {
             var client = LoggedIn();
             Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Quarolin", "TeamSIP 2go"));
-            client.SaveChatrooms(new[] { new TfOLEChatroom { Id = "r1", Name = "Team" }, new TfOLEChatroom { Id = "r2", Name = "Support" } });
+            client.SaveChatrooms(new[] { new TfOLEChatroom { Id = "r1", Name = "Team" }, new TfOLEChatroom { Id = "r2", Name = "Support" }, new TfOLEChatroom { Id = "r3", Name = "Küche" } });
             Assert.Equal("Support", client.GetChatrooms(new[] { "r2" }).Single().Name);
-            client.DeleteChatrooms(new[] { "r1" });
+            Assert.Equal("Küche", client.GetChatrooms(new[] { "r3" }).Single().Name);
+            client.DeleteChatrooms(new[] { "r1", "r3" });
             Assert.Equal(new[] { "r2" }, client.GetChatrooms(new string[0]).Select(r => r.Id));
             client.DeleteChatrooms(new[] { "r2" });
         }

@@ -51,6 +51,7 @@ namespace TfJSONWebserviceClient
 
         #region Class members
         private static EventWaitHandle loginLockEvent = new EventWaitHandle(true, EventResetMode.ManualReset);
+        private static readonly object loginSyncRoot = new object();
         private static bool isLoggedIn = false;
         private String S1 = String.Empty;
         private int sessionId;
@@ -197,14 +198,17 @@ namespace TfJSONWebserviceClient
             S1 = null;
 
             // Event to so all other webservice calls can wait until login is finished
-            if (!loginLockEvent.WaitOne(20000))
+            lock (loginSyncRoot)
             {
-                log.Debug("Waiting for login timed out. Another login is currently running.");
+                if (!loginLockEvent.WaitOne(20000))
+                {
+                    log.Debug("Waiting for login timed out. Another login is currently running.");
 
-                return WEBSERVICE_RETURN_VALUE_ERROR;
+                    return WEBSERVICE_RETURN_VALUE_ERROR;
+                }
+
+                LoginLock(true);
             }
-
-            LoginLock(true);
 
             try
             {
@@ -255,14 +259,17 @@ namespace TfJSONWebserviceClient
             log.Debug("Login (isLoginMaster = " + isLoginMaster + "): " + _url);
 
             // Event to so all other webservice calls can wait until login is finished
-            if (!loginLockEvent.WaitOne(20000))
+            lock (loginSyncRoot)
             {
-                log.Debug("Waiting for login timed out. Another login is currently running.");
+                if (!loginLockEvent.WaitOne(20000))
+                {
+                    log.Debug("Waiting for login timed out. Another login is currently running.");
 
-                return WEBSERVICE_RETURN_VALUE_ERROR;
+                    return WEBSERVICE_RETURN_VALUE_ERROR;
+                }
+
+                LoginLock(true);
             }
-
-            LoginLock(true);
 
             //
             // save variables
@@ -1908,7 +1915,7 @@ namespace TfJSONWebserviceClient
 
             try
             {
-                responseJson = File.ReadAllText(CHATROOMS_CONFIG_FILE, Encoding.ASCII);
+                responseJson = File.ReadAllText(CHATROOMS_CONFIG_FILE, Encoding.UTF8);
             }
             catch (Exception e)
             {
