@@ -135,11 +135,11 @@ namespace Tests
         {
             string dir = Path.Combine(Path.GetTempPath(), "ts2g" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
-            File.WriteAllLines(Path.Combine(dir, "config.ini"), new[] { "[Branding]", ";ProductName=Alt", "ProductName=Demo Phone", "Url=a=b", "Leer=" });
+            File.WriteAllLines(Path.Combine(dir, "config.ini"), new[] { "[Branding]", ";ProductName=Alt", "ProductName=Demo Phone", "Url=a=b", "Leer=", "[Other]", "ProductName=Zweit", "Farbe=blau" });
             Registry.ClassesRoot.CreateSubKey(@"TeamSIP2go.Application\CLSID").SetValue("", "{6F1C9F40-6C1B-4E0E-9C49-2D3A7B1E5A10}");
             Registry.ClassesRoot.CreateSubKey(@"CLSID\{6F1C9F40-6C1B-4E0E-9C49-2D3A7B1E5A10}\LocalServer32").SetValue("", "\"" + Path.Combine(dir, "TeamSIP2go.exe") + "\" /automation");
             var config = new TfConfig();
-            Assert.Equal(("Demo Phone", "a", "_MissingValue_", "_MissingValue_"), (config.GetValue("ProductName"), config.GetValue("Url"), config.GetValue("Leer"), config.GetValue("Fehlt")));
+            Assert.Equal(("Demo Phone", "a", "_MissingValue_", "_MissingValue_", "blau"), (config.GetValue("ProductName"), config.GetValue("Url"), config.GetValue("Leer"), config.GetValue("Fehlt"), config.GetValue("Farbe")));
         }
     }
 }

@@ -28,9 +28,8 @@ namespace FenviVex
                     {
                         // Text after a second "=" is dropped, so "a=b=c" stores "b" under "a".
                         var keyAndValue = entry.Split('=');
-                        // A duplicate key throws inside the try, which ends loading and keeps only
-                        // the keys read before it.
-                        if (keyAndValue.Length >= 2)
+                        // A duplicate key keeps the value read first; later ones are skipped.
+                        if (keyAndValue.Length >= 2 && !values.ContainsKey(keyAndValue[0]))
                             values.Add(keyAndValue[0], keyAndValue[1]);
                     }
                 }
