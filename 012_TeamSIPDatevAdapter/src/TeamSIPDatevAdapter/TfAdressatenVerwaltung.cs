@@ -84,8 +84,8 @@ namespace TeamSIPDatevAdapter
                 // share one empty key, which this blank check never queries.
                 if (!string.IsNullOrWhiteSpace(nummer))
                 {
-                    found = AdressatenList.TryGetValue(nummer, out adressaten);
-                    foundInstitution = InstitutionenList.TryGetValue(nummer, out institutionen);
+                    found = AdressatenList != null && AdressatenList.TryGetValue(nummer, out adressaten);
+                    foundInstitution = InstitutionenList != null && InstitutionenList.TryGetValue(nummer, out institutionen);
                 }
 
                 if (!found)
