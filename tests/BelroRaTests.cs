@@ -141,6 +141,11 @@ namespace Tests
             await service.SaveProvisionedSettingsAsync(new[] { new ProvisionSettingUpdateRequest { KeyName = "SettingIdleAutoAwayTime", Value = "15", ValueType = ProvisionSettingUpdateRequestValueType.Number } });
             ProvisionSettingResponse setting = (await service.GetProvisionedSettingsAsync()).Single();
             Assert.Equal(("SettingIdleAutoAwayTime", "15"), (setting.KeyName, setting.Value));
+
+            // A save that doesn't reach the service is reported, not taken for stored.
+            server.Stop();
+            WebserviceException failed = await Assert.ThrowsAsync<WebserviceException>(() => service.SaveProvisionedSettingsAsync(new[] { new ProvisionSettingUpdateRequest { KeyName = "SettingIdleAutoAwayTime", Value = "20", ValueType = ProvisionSettingUpdateRequestValueType.Number } }));
+            Assert.Equal(Service.WEBSERVICE_RETURN_VALUE_CALL_FAILED, failed.ErrorCode);
         }
 
         [Fact]

@@ -600,8 +600,10 @@ namespace BelroRa
                 {
                     await HandleSwaggerExceptionAsync(e);
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
+                    log.Error("unable saving provisioned quick diallings", e);
+                    throw new WebserviceException(WEBSERVICE_RETURN_VALUE_CALL_FAILED);
                 }
             }
         }
@@ -653,8 +655,10 @@ namespace BelroRa
                 {
                     await HandleSwaggerExceptionAsync(e);
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
+                    log.Error("unable saving provisioned settings", e);
+                    throw new WebserviceException(WEBSERVICE_RETURN_VALUE_CALL_FAILED);
                 }
             }
         }
