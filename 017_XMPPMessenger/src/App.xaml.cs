@@ -263,6 +263,10 @@ namespace XMPPMessenger
         /// <param name="e"></param>
         private async void Application_Startup(object sender, StartupEventArgs e)
         {
+            // Null when the constructor shut down a second instance.
+            if (applicationBase == null)
+                return;
+
             // Crash reporting is started before anything else in startup can fail.
             await InitializeAppCenter();
 
