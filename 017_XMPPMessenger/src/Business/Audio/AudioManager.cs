@@ -1,6 +1,7 @@
 using NAudio.CoreAudioApi;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.InteropServices;
 using XMPPMessenger.Model;
 
 namespace XMPPMessenger.Business.Audio
@@ -117,7 +118,15 @@ namespace XMPPMessenger.Business.Audio
                     // multimedia render endpoint. Its Core Audio id is matched against
                     // DirectSoundModuleName.
                     var etype = new MMDeviceEnumerator();
-                    var device = etype.GetDefaultAudioEndpoint(DataFlow.Render, Role.Multimedia);
+                    MMDevice device;
+                    try
+                    {
+                        device = etype.GetDefaultAudioEndpoint(DataFlow.Render, Role.Multimedia);
+                    }
+                    catch (COMException)
+                    {
+                        return -1;
+                    }
                     ad = playbackDevices.FirstOrDefault(q => q.DirectSoundModuleName == device.ID);
                     if (ad != null)
                     {
@@ -135,7 +144,15 @@ namespace XMPPMessenger.Business.Audio
                 else
                 {
                     var etype = new MMDeviceEnumerator();
-                    var device = etype.GetDefaultAudioEndpoint(DataFlow.Capture, Role.Multimedia);
+                    MMDevice device;
+                    try
+                    {
+                        device = etype.GetDefaultAudioEndpoint(DataFlow.Capture, Role.Multimedia);
+                    }
+                    catch (COMException)
+                    {
+                        return -1;
+                    }
                     ad = captureDevices.FirstOrDefault(q => q.DirectSoundModuleName == device.ID);
                     if (ad != null)
                     {
