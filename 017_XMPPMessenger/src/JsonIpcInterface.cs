@@ -44,15 +44,15 @@ namespace XMPPMessenger {
 
         /// <summary>
         /// Flushes receipts queued while disconnected, one at a time and in the order queued. The
-        /// list is cleared only after the loop, and InternalSendReadReceiptAsync swallows its own
+        /// list is copied and cleared before the loop, and InternalSendReadReceiptAsync swallows its own
         /// errors, so a receipt whose send fails is logged and dropped, not queued again.
         /// </summary>
         private async void OnXmppConnected(object sender, EventArgs e) {
-            foreach (Tuple<string, string> t in this.pendingReadReceipts) {
+            List<Tuple<string, string>> pending = new List<Tuple<string, string>>(this.pendingReadReceipts);
+            this.pendingReadReceipts.Clear();
+            foreach (Tuple<string, string> t in pending) {
                 await this.InternalSendReadReceiptAsync(t.Item1, t.Item2);
             }
-
-            this.pendingReadReceipts.Clear();
         }
 
         #region JsonIpc
