@@ -529,10 +529,11 @@ namespace XMPPMessenger
 		private void CheckWindowPosition()
 		{
 			var screens = System.Windows.Forms.Screen.AllScreens;
+			var fromDevice = PresentationSource.FromVisual(this)?.CompositionTarget?.TransformFromDevice ?? Matrix.Identity;
 			bool inbounds = false;
 			foreach (var screen in screens)
 			{
-				System.Drawing.Rectangle workingArea = screen.Bounds;
+				var workingArea = ToDips(screen.Bounds, fromDevice);
 				var lx = Left + this.Width;
 				var rx = Top + this.Height;
 
@@ -548,7 +549,7 @@ namespace XMPPMessenger
 
 			if (!inbounds)
 			{
-				System.Drawing.Rectangle workingArea = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea;
+				var workingArea = ToDips(System.Windows.Forms.Screen.PrimaryScreen.WorkingArea, fromDevice);
 				// The window is shrunk to fit and then centered, measured from 0,0. With a
 				// 1920x1040 working area and an 800x600 window, this gives Left 560 and Top 220.
 				Width = Math.Min(workingArea.Width, Width);
@@ -557,6 +558,11 @@ namespace XMPPMessenger
 				Left = (workingArea.Width - Width) / 2;
 				Top = (workingArea.Height - Height) / 2;
 			}
+		}
+
+		private static Rect ToDips(System.Drawing.Rectangle r, Matrix fromDevice)
+		{
+			return new Rect(fromDevice.Transform(new Point(r.Left, r.Top)), fromDevice.Transform(new Point(r.Right, r.Bottom)));
 		}
 	}
 }
