@@ -507,8 +507,8 @@ namespace XMPPMessenger.Model
 
     public async Task LoadContactRepositoryAsync()
     {
-      // Runs on the thread pool. The lock is released on each exit path by hand, so an exception
-      // after WaitAsync, for example from deserialisation, leaves it held.
+      // Runs on the thread pool. The lock is released on each exit path by hand, and an exception
+      // while parsing or indexing the file releases it before propagating.
       await Task.Run(async () =>
       {
         await mutex.WaitAsync();
@@ -537,51 +537,59 @@ namespace XMPPMessenger.Model
 
         // If every read attempt failed, json stays empty and deserialisation yields null, so no
         // contacts are added, but the repository is still marked loaded.
-        DTO.JSONContactRepository result = JsonConvert.DeserializeObject<DTO.JSONContactRepository>(json);
-        if (result != null)
+        try
         {
-          foreach (DTO.JSONContact person in result.Contacts)
+          DTO.JSONContactRepository result = JsonConvert.DeserializeObject<DTO.JSONContactRepository>(json);
+          if (result != null)
           {
-            string id = Guid.NewGuid().ToString();
-            ContactInfo kontakt = new ContactInfo(id);
-            kontakt.ContactSource = this.DetectSourceType(person.Source, person.SourceType);
-
-            // Each load gets fresh GUID ids, so loading again adds duplicate contacts rather than
-            // replacing the old ones.
-            this.contacts.Add(id, kontakt);
-
-            kontakt.Firstname = person.Firstname;
-
-            // create index infos for diffrent search criteria
-            if (!string.IsNullOrWhiteSpace(person.Lastname))
+            foreach (DTO.JSONContact person in result.Contacts)
             {
-              kontakt.Name = person.Lastname;
-              this.InsertIndexName(kontakt.Name, kontakt);
-            }
+              string id = Guid.NewGuid().ToString();
+              ContactInfo kontakt = new ContactInfo(id);
+              kontakt.ContactSource = this.DetectSourceType(person.Source, person.SourceType);
 
-            if (!string.IsNullOrWhiteSpace(person.Jid))
-            {
-              kontakt.Jid = new Jid(person.Jid);
-              this.InsertIndexJid(kontakt.Jid, kontakt);
-            }
+              // Each load gets fresh GUID ids, so loading again adds duplicate contacts rather than
+              // replacing the old ones.
+              this.contacts.Add(id, kontakt);
 
-            foreach (JSONNumber number in person.Numbers)
-            {
-              string num = number.Number;
-              if (!string.IsNullOrWhiteSpace(number.Number) && number.Number.Length > TeamSIPUtilities.RegistryUtils.GetRegistryIntSetting("Software\\Quarolin\\TeamSIP 2go\\", "maxinternlength"))
+              kontakt.Firstname = person.Firstname;
+
+              // create index infos for diffrent search criteria
+              if (!string.IsNullOrWhiteSpace(person.Lastname))
               {
-                num = Tools.Formatter.FormatPhonenumberE164(num);
+                kontakt.Name = person.Lastname;
+                this.InsertIndexName(kontakt.Name, kontakt);
               }
 
-              kontakt.Numbers.Add(num);
-              this.InsertIndexNumber(num, kontakt);
+              if (!string.IsNullOrWhiteSpace(person.Jid))
+              {
+                kontakt.Jid = new Jid(person.Jid);
+                this.InsertIndexJid(kontakt.Jid, kontakt);
+              }
+
+              foreach (JSONNumber number in person.Numbers)
+              {
+                string num = number.Number;
+                if (!string.IsNullOrWhiteSpace(number.Number) && number.Number.Length > TeamSIPUtilities.RegistryUtils.GetRegistryIntSetting("Software\\Quarolin\\TeamSIP 2go\\", "maxinternlength"))
+                {
+                  num = Tools.Formatter.FormatPhonenumberE164(num);
+                }
+
+                kontakt.Numbers.Add(num);
+                this.InsertIndexNumber(num, kontakt);
+              }
             }
+
           }
 
+          this.repositoryLoaded = true;
+          this.applicationBase.EVENTS.RaiseContactRepositoryChanged(new EventArgs());
         }
-
-        this.repositoryLoaded = true;
-        this.applicationBase.EVENTS.RaiseContactRepositoryChanged(new EventArgs());
+        catch
+        {
+          mutex.Release();
+          throw;
+        }
 
         mutex.Release();
       }).ConfigureAwait(false);
@@ -714,7 +722,10 @@ namespace XMPPMessenger.Model
 
           // create index infos for diffrent search criteria
           contactInfo.Name = speeddial.Bezeichnung;
-          this.InsertIndexName(contactInfo.Name, contactInfo);
+          if (contactInfo.Name != null)
+          {
+            this.InsertIndexName(contactInfo.Name, contactInfo);
+          }
 
           if (!string.IsNullOrWhiteSpace(speeddial.Jid))
           {
