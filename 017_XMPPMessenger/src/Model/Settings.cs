@@ -206,13 +206,13 @@ namespace XMPPMessenger.Model
             }
 
             ////////Load server settings
+            bool mutexHeld = true;
             try
             {
                 // The semaphore is still held across this await, so every other accessor blocks
                 // until the web service returns.
                 var provisionedSettings = await ((App)System.Windows.Application.Current)?.Container.GetInstance<IWebservice>().GetProvisionedSettingsAsync(applicationBase.ApplicationShutdowncancellationToken);
-                // When the server returns null, the database step is skipped and only the finally
-                // block releases the semaphore.
+                // When the server returns null, only the provisioned values are skipped.
                 if (provisionedSettings != null)
                 {
                     foreach (var setting in provisionedSettings)
@@ -221,18 +221,18 @@ namespace XMPPMessenger.Model
                         if (!setting.ClientOnly)
                             values[setting.KeyName] = setting;
                     }
-
-                    // Released early because ProcessLoadedSettingsList waits on the same semaphore
-                    // and would deadlock otherwise. The finally block then releases a second time,
-                    // and the resulting SemaphoreFullException is swallowed.
-                    settingsListMutex.Release();
-
-                    ////////Load local db settings
-
-                    // Load all settings (e.g. chat config) from database
-                    var dbSettings = SQLite.Store.LoadSettings();
-                    ProcessLoadedSettingsList(dbSettings);
                 }
+
+                // Released early because ProcessLoadedSettingsList waits on the same semaphore
+                // and would deadlock otherwise. The finally block releases only if still held.
+                settingsListMutex.Release();
+                mutexHeld = false;
+
+                ////////Load local db settings
+
+                // Load all settings (e.g. chat config) from database
+                var dbSettings = SQLite.Store.LoadSettings();
+                ProcessLoadedSettingsList(dbSettings);
 
             }
             catch (Exception ex)
@@ -246,7 +246,8 @@ namespace XMPPMessenger.Model
             {
                 try
                 {
-                    settingsListMutex.Release();
+                    if (mutexHeld)
+                        settingsListMutex.Release();
                 }
                 catch (SemaphoreFullException) { }
             }
@@ -287,7 +288,7 @@ namespace XMPPMessenger.Model
                         string valueS = setting.Value.Value as string;
                         if (valueS != null && (string.Equals(valueS, "true", StringComparison.OrdinalIgnoreCase)
                             || string.Equals(valueS, "false", StringComparison.OrdinalIgnoreCase)))
-                            valueToSave = SerializeSettingsObject(StoreTargetType.DatabaseLocal, setting.Value.Value);
+                            valueToSave = SerializeSettingsObject(StoreTargetType.DatabaseLocal, Convert.ToBoolean(valueS));
                     }
                     else
                         valueToSave = SerializeSettingsObject(StoreTargetType.DatabaseLocal, setting.Value.Value);
@@ -384,8 +385,14 @@ namespace XMPPMessenger.Model
 
                 settingsList.Add(new Tuple<string, object>(setting.Key, value));
             }
-            await applicationBase.XMPP.SetSettingsAsync(settingsList);
-            settingsListMutex.Release();
+            try
+            {
+                await applicationBase.XMPP.SetSettingsAsync(settingsList);
+            }
+            finally
+            {
+                settingsListMutex.Release();
+            }
         }
 
         /// <summary>
