@@ -100,11 +100,15 @@ namespace XMPPMessenger.Model {
                     await SpeeddialEdited(speeddial, null);
                     await speeddial.ClearAsync();
                 } else {
+                    var oldJid = speeddial.Jid;
                     speeddial.Nummer = args.Number;
                     speeddial.Bezeichnung = args.Label;
                     speeddial.Intern = args.Intern;
                     speeddial.Dialnow = args.Dialnow;
                     await speeddial.SetJidAsync(args.Jid);
+                    if (oldJid != null && oldJid != speeddial.Jid) {
+                        await applicationBase.XMPP.RemoveFromRosterAsync(Utils.CreateJid(oldJid));
+                    }
                     await SpeeddialEdited(null, speeddial);
                 }
                 await speeddial.SaveAsync();
