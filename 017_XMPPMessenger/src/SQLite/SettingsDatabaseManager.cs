@@ -82,7 +82,15 @@ namespace XMPPMessenger.SQLite
                 // version4.
                 for (int i = currentVersion; i < neededVersion; i++)
                 {
-                    ExecuteScript(GetScriptForVersion(i, i + 1));
+                    try
+                    {
+                        ExecuteScript(GetScriptForVersion(i, i + 1));
+                    }
+                    catch (Exception)
+                    {
+                        // Keep the last completed version so the next run starts again at this step.
+                        return;
+                    }
                     WriteDatabaseVersion(i + 1);
                 }
             }
@@ -123,6 +131,7 @@ namespace XMPPMessenger.SQLite
                 catch (Exception ex)
                 {
                     log.Error("", ex);
+                    throw;
                 }
             }
         }
