@@ -54,7 +54,6 @@ namespace XMPPMessenger.Tools.Audio
                 // Each 50 ms buffer at 48 kHz, 16-bit mono holds 2400 samples, or 4800 bytes.
                 waveIn.BufferMilliseconds = 50;
                 waveIn.DeviceNumber = deviceNumber;
-                waveIn.DeviceNumber = 0;
 
                 waveIn.DataAvailable += WaveIn_DataAvailable;
                 // Must match the 48 kHz mono format used by the Opus encoder and decoder in this
