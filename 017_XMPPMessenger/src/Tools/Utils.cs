@@ -41,6 +41,8 @@ namespace XMPPMessenger.Tools
 		private static extern IntPtr GetForegroundWindow();
 		[DllImport("user32.dll", SetLastError = true)]
 		private static extern int GetWindowThreadProcessId(IntPtr handle, out int processId);
+		[DllImport("gdi32.dll")]
+		private static extern bool DeleteObject(IntPtr hObject);
 
 		/// <summary>
 		/// Returns true only when it launched the service. It returns false both when this user
@@ -422,14 +424,18 @@ namespace XMPPMessenger.Tools
 
         /// <summary>
         /// Captures only the primary screen, from its top-left corner. The size comes from
-        /// SystemParameters, which reports WPF device-independent units.
+        /// SystemParameters, scaled from WPF device-independent units to pixels by the screen DPI.
         /// </summary>
         public static BitmapSource GetScreenImage()
         {
             BitmapSource result = null;
 
-            int width = (int)SystemParameters.PrimaryScreenWidth;
-            int height = (int)SystemParameters.PrimaryScreenHeight;
+            int width, height;
+            using (Graphics screen = Graphics.FromHwnd(IntPtr.Zero))
+            {
+                width = (int)Math.Round(SystemParameters.PrimaryScreenWidth * screen.DpiX / 96.0);
+                height = (int)Math.Round(SystemParameters.PrimaryScreenHeight * screen.DpiY / 96.0);
+            }
 
             using (var bitmap = new Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format32bppArgb))
 			{
@@ -437,11 +443,19 @@ namespace XMPPMessenger.Tools
                 {
                     g.CopyFromScreen(0, 0, 0, 0, bitmap.Size);
 
-                    result = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-                            bitmap.GetHbitmap(),
-                            IntPtr.Zero,
-                            Int32Rect.Empty,
-                            BitmapSizeOptions.FromEmptyOptions());
+                    IntPtr hBitmap = bitmap.GetHbitmap();
+                    try
+                    {
+                        result = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
+                                hBitmap,
+                                IntPtr.Zero,
+                                Int32Rect.Empty,
+                                BitmapSizeOptions.FromEmptyOptions());
+                    }
+                    finally
+                    {
+                        DeleteObject(hBitmap);
+                    }
                 }
             }
 
