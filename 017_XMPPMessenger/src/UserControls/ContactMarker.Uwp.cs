@@ -56,6 +56,9 @@ namespace XMPPMessenger.UserControls
 
             if (e.NewValue != null)
             {
+                cm.Contact = null;
+                cm.phoneState = -1;
+
                 // The async lambda runs as async void, so Invoke returns at its first await. The
                 // requests below can start before the reset has finished. If there is no
                 // Application, the reset is skipped.
