@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -11,6 +12,10 @@ namespace XMPPMessenger.View
 	public partial class SnippingTool : Window
 	{
 		private static readonly log4net.ILog log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
+
+		[DllImport("gdi32.dll")]
+		[return: MarshalAs(UnmanagedType.Bool)]
+		private static extern bool DeleteObject(IntPtr hObject);
 
 		public SnippingTool()
 		{
@@ -78,17 +83,27 @@ namespace XMPPMessenger.View
 			{
 				// Subtracting 2 and starting at (1,1) leaves out a 1-pixel edge on each side. For
 				// example, a 302x202 frame gives a 300x200 bitmap.
-				using (System.Drawing.Bitmap scrBmp = new System.Drawing.Bitmap((int)snipper.Width - 2, (int)snipper.Height - 2, System.Drawing.Imaging.PixelFormat.Format32bppArgb))
+				// The frame is measured in device-independent units, the screen copy in pixels.
+				DpiScale dpi = VisualTreeHelper.GetDpi(snipper);
+				using (System.Drawing.Bitmap scrBmp = new System.Drawing.Bitmap((int)((snipper.Width - 2) * dpi.DpiScaleX), (int)((snipper.Height - 2) * dpi.DpiScaleY), System.Drawing.Imaging.PixelFormat.Format32bppArgb))
 				{
 					using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(scrBmp))
 					{
 						Point point = snipper.PointToScreen(new Point(1, 1));
 						g.CopyFromScreen((int)point.X, (int)point.Y, 0, 0, scrBmp.Size);
-						src = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-							 scrBmp.GetHbitmap(),
-							 IntPtr.Zero,
-							 Int32Rect.Empty,
-							 BitmapSizeOptions.FromEmptyOptions());
+						IntPtr hBitmap = scrBmp.GetHbitmap();
+						try
+						{
+							src = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
+								 hBitmap,
+								 IntPtr.Zero,
+								 Int32Rect.Empty,
+								 BitmapSizeOptions.FromEmptyOptions());
+						}
+						finally
+						{
+							DeleteObject(hBitmap);
+						}
 					}
 				}
 				Utils.SaveImageToFile(src, "bmp", @"C:\tmp\screenshot.png");
