@@ -301,7 +301,7 @@ namespace XMPPMessenger.View
         private void btnScreenshot_Click(object sender, AppButtonClickedEventArgs e)
         {
             var image = Utils.GetScreenImage();
-            if(image != null && applicationBase.AppData.aktuellerKontakt.Jid != null)
+            if(image != null && applicationBase.AppData.aktuellerKontakt?.Jid != null)
             {
                 var jid = new TeamSIPHelper.Jid(applicationBase.AppData.aktuellerKontakt.Jid.Bare);
                 // The timestamp format has no colons, which Windows file names cannot contain. Its
