@@ -516,21 +516,27 @@ namespace XMPPMessenger.ViewModel
             // Held across loading, crypto update and scrolling, so two quick contact switches
             // cannot interleave their items.
             await displayChatMutex.WaitAsync();
-            log.Debug("Show chat for contact: " + jid?.Bare);
-            await DisplayChatMessagesAsync(jid, reloadItems);
-            userControl.FireOnShowChat(jid);
-            await UpdateSecureCommunicationAsync(jid);
-            OnPropertyChanged(nameof(AktuellerKontaktInfo));
-            OnPropertyChanged(nameof(Contact));
-            OnPropertyChanged(nameof(PresenceText));
-            Enabled = true;
-            CanCompose = true;
-            // xaml scrollviewer behaviour is buggy, so do it manually after new chat messages are displayed
-            if (reloadItems)
+            try
             {
-                userControl.ScrollToEnd();
+                log.Debug("Show chat for contact: " + jid?.Bare);
+                await DisplayChatMessagesAsync(jid, reloadItems);
+                userControl.FireOnShowChat(jid);
+                await UpdateSecureCommunicationAsync(jid);
+                OnPropertyChanged(nameof(AktuellerKontaktInfo));
+                OnPropertyChanged(nameof(Contact));
+                OnPropertyChanged(nameof(PresenceText));
+                Enabled = true;
+                CanCompose = true;
+                // xaml scrollviewer behaviour is buggy, so do it manually after new chat messages are displayed
+                if (reloadItems)
+                {
+                    userControl.ScrollToEnd();
+                }
             }
-            displayChatMutex.Release();
+            finally
+            {
+                displayChatMutex.Release();
+            }
         }
 
         public void Invalidate()
@@ -666,7 +672,7 @@ namespace XMPPMessenger.ViewModel
                 {
                     try
                     {
-                        ((App)Application.Current)?.ApplicationBase.XMPP.SendReadReceiptAsync(message.OtherParty.Bare, message.MessageId);
+                        await ((App)Application.Current)?.ApplicationBase.XMPP.SendReadReceiptAsync(message.OtherParty.Bare, message.MessageId);
                         // Set only when the call returns without throwing. After
                         // NotConnectedException it stays false, so a later filter pass tries
                         // again.
