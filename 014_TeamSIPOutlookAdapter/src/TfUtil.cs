@@ -58,7 +58,7 @@ namespace TeamSIPOutlookAdapter
         {
             Trace.WriteLine(MethodInfo.GetCurrentMethod().Name);
 
-			Dictionary<MAPIFolder, TfCalendarInfo> measuringMethods = new Dictionary<MAPIFolder, TfCalendarInfo>();
+			Dictionary<MAPIFolder, TfCalendarInfo> calendarFolders = new Dictionary<MAPIFolder, TfCalendarInfo>();
 
             try
             {
@@ -78,7 +78,7 @@ namespace TeamSIPOutlookAdapter
                 if (!bAll && calendars.Count == 0)
                 {
                     MAPIFolder oCalendarFolder = oApplication.Session.GetDefaultFolder(OlDefaultFolders.olFolderCalendar);
-                    measuringMethods.Add(oCalendarFolder, new TfCalendarInfo("","",""));
+                    calendarFolders.Add(oCalendarFolder, new TfCalendarInfo("","",""));
                 }
                 else if (GetOlVersion(oApplication) == "2007" || GetOlVersion(oApplication) == "2010" || GetOlVersion(oApplication) == "2013" || GetOlVersion(oApplication) == "2016")
                 {
@@ -119,7 +119,7 @@ namespace TeamSIPOutlookAdapter
                                         // ReadActiveCalendarsFromRegistry reads them in.
                                         if (bAll || calendars.Contains(mapiCalendarFolder.EntryID))
                                         {
-                                            measuringMethods.Add(mapiCalendarFolder, new TfCalendarInfo(group.Name, folder.DisplayName, path));
+                                            calendarFolders.Add(mapiCalendarFolder, new TfCalendarInfo(group.Name, folder.DisplayName, path));
                                         }
                                     }
                                     catch (Exception)
@@ -144,7 +144,7 @@ namespace TeamSIPOutlookAdapter
             {
             }
 
-            return measuringMethods;
+            return calendarFolders;
         }
 
         public static void ReadActiveCalendarsFromRegistry(ref RegistryKey registryKey, ref StringCollection calendars)
