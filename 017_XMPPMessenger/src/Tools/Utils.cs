@@ -42,7 +42,7 @@ namespace XMPPMessenger.Tools
 		[DllImport("user32.dll", SetLastError = true)]
 		private static extern int GetWindowThreadProcessId(IntPtr handle, out int processId);
 		[DllImport("gdi32.dll")]
-		private static extern bool DeleteObject(IntPtr hObject);
+		internal static extern bool DeleteObject(IntPtr hObject);
 
 		/// <summary>
 		/// Returns true only when it launched the service. It returns false both when this user

@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -12,10 +11,6 @@ namespace XMPPMessenger.View
 	public partial class SnippingTool : Window
 	{
 		private static readonly log4net.ILog log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
-
-		[DllImport("gdi32.dll")]
-		[return: MarshalAs(UnmanagedType.Bool)]
-		private static extern bool DeleteObject(IntPtr hObject);
 
 		public SnippingTool()
 		{
@@ -102,7 +97,7 @@ namespace XMPPMessenger.View
 						}
 						finally
 						{
-							DeleteObject(hBitmap);
+							Utils.DeleteObject(hBitmap);
 						}
 					}
 				}
