@@ -62,10 +62,9 @@ namespace TeamSIPOutlookAdapter
 
             try
             {
-                // The Outlook application CLSID; creating it attaches to the running Outlook
-                // instance, since Outlook runs only once.
-                System.Type oOutlookAppType = System.Type.GetTypeFromCLSID(new Guid("0006F03A-0000-0000-C000-000000000046"));
-                Application oApplication = (Application)System.Activator.CreateInstance(oOutlookAppType);
+                // Outlook's coclass (CLSID 0006F03A-0000-0000-C000-000000000046); creating it attaches
+                // to the running Outlook instance, since Outlook runs only once.
+                Application oApplication = new Application();
 
 				//The application object is now able to interact with the Microsoft Outlook application.         
 
