@@ -46,8 +46,8 @@ namespace XMPPMessenger.Model
             ICollection<VoicemessageItem> voicemessages = null;
             await Task.Run(async () =>
             {
-                var votocemailMessages = await ((App)System.Windows.Application.Current)?.Container.GetInstance<IWebservice>().GetVoicemessagesAsync(0, -1, ((App)System.Windows.Application.Current).ApplicationBase.ApplicationShutdowncancellationToken);
-                voicemessages = votocemailMessages;
+                var voicemailMessages = await ((App)System.Windows.Application.Current)?.Container.GetInstance<IWebservice>().GetVoicemessagesAsync(0, -1, ((App)System.Windows.Application.Current).ApplicationBase.ApplicationShutdowncancellationToken);
+                voicemessages = voicemailMessages;
             });
 
             if (voicemessages != null)
