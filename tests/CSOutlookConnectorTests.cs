@@ -97,6 +97,10 @@ namespace Tests
             Assert.Equal("Schulz", result.Single().lastname);
             connector.ReverseSearch(Context, "+49409988770", ref result);
             Assert.Empty(result);
+            // Reverse search (4) is announced, writing entries (32) is not.
+            int caps = 0;
+            connector.GetConnectorCaps(Context, ref caps);
+            Assert.Equal(4, caps & (4 | 32));
         }
     }
 }

@@ -59,6 +59,10 @@ namespace Tests
             connector.ReadEntriesLimited(Context, 100, out more, ref limited);
             Assert.Equal(100, limited.Length);
             Assert.Equal(300, more);
+            // Creating, updating and deleting are empty, so writing entries (32) is not announced.
+            int caps = 0;
+            connector.GetConnectorCaps(Context, ref caps);
+            Assert.Equal(0, caps & 32);
         }
 
         [Fact]

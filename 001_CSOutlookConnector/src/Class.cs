@@ -101,9 +101,9 @@ namespace CSOutlookConnector
         public void GetConnectorCaps(string context, ref int caps)
         {
             log.Debug(string.Empty);
-            // 0x3B = 1 | 2 | 8 | 16 | 32, so every capability listed above is reported except
-            // CONN_SEARCH_BY_REVERSE (4), even though ReverseSearch has a body.
-            caps = 0x3B;
+            // 0x1F = 1 | 2 | 4 | 8 | 16: every capability listed above except CONN_WRITE_ENTRY (32),
+            // as create, update and delete are left empty.
+            caps = 0x1F;
         }
 
 		//info zeigt Objekt im Ausklappmenue

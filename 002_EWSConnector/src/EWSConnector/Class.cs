@@ -137,7 +137,7 @@ namespace EWSConnector
         public void GetConnectorCaps(string context, ref int caps)
         {
             log.Debug(string.Empty);
-            caps = 43;
+            caps = 11;
         }
 
         /// <summary>
