@@ -96,6 +96,16 @@ namespace Tests
             Assert.DoesNotContain("040 111", menu);
         }
 
+        // An unsent mail has no sender yet: its recipients are listed all the same.
+        [Fact]
+        public void DraftMailListsItsRecipients()
+        {
+            AddContact(kontakte, "Bernd", "Schulz", "bernd@bauhaus.de").MobileTelephoneNumber = "089 7654321";
+            var draft = new MailItem();
+            draft.Recipients.Add("bernd@bauhaus.de").Address = "bernd@bauhaus.de";
+            Assert.Contains("label=\"Mobil: 089 7654321\"", DialMenu(draft));
+        }
+
         // The softphone's events reach the ribbon: OutlookHost registers a phone in the running
         // object table, in a process of its own (Mono aborts when an AppDomain that handed native
         // code a managed object is unloaded).

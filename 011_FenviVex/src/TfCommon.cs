@@ -196,7 +196,7 @@ namespace FenviVex {
                 {
                     mailContacts.Add(new TfContact(mail.SenderName, mail.SenderEmailAddress));
                 }
-                else
+                else if (mail.Sender != null)
                 {
                     mailContacts.Add(new TfContact(mail.Sender.Name, mail.Sender.Address));
                 }

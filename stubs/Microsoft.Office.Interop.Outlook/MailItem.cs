@@ -1,6 +1,6 @@
 // Stands in for Outlook's mail item (Microsoft.Office.Interop.Outlook): sender and recipients as
-// the host sets them; a recipient's PropertyAccessor answers the SMTP address property with the
-// recipient's address.
+// the host sets them (an unsent mail, with neither set, has no Sender); a recipient's
+// PropertyAccessor answers the SMTP address property with the recipient's address.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,7 +12,7 @@ namespace Microsoft.Office.Interop.Outlook
         public string Subject { get; set; }
         public string SenderName { get; set; }
         public string SenderEmailAddress { get; set; }
-        public AddressEntry Sender => new AddressEntry { Name = SenderName, Address = SenderEmailAddress };
+        public AddressEntry Sender => SenderName == null && SenderEmailAddress == null ? null : new AddressEntry { Name = SenderName, Address = SenderEmailAddress };
         public Recipients Recipients { get; } = new Recipients();
     }
 
