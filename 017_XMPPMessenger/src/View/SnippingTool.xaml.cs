@@ -101,7 +101,7 @@ namespace XMPPMessenger.View
 						}
 					}
 				}
-				Utils.SaveImageToFile(src, "bmp", @"C:\tmp\screenshot.png");
+				Utils.SaveImageToFile(src, "bmp", XMPPMessenger.Tools.Constants.TemporaryPath + @"\" + "Screenshot_" + DateTime.Now.ToString("yyyy.MM.dd_HH.mm.ss") + ".bmp");
 			}
 			catch (Exception ex)
 			{

@@ -78,9 +78,9 @@ namespace XMPPMessenger.ViewModel
                     {
                         this.numbersRaw.Add(n);
                     }
-
-                    this.numbers.Refresh();
                 }
+
+                this.numbers.Refresh();
 
                 this.OnPropertyChanged("Contact");
                 this.OnPropertyChanged("DisplayName");
